@@ -1,0 +1,12 @@
+namespace Escape
+{
+    /// <summary>
+    /// Holds no members and has only an empty constructor.
+    /// </summary>
+    class CustomActionConstants
+    {
+        public CustomActionConstants()
+        {
+        }
+    }
+}
