@@ -1,7 +1,5 @@
 using System.Text;
-using g_LoadObj = ObjUIObjectLoader.UIObjectLoader;
 using Microsoft.Xna.Framework;
-using FUNC_PTR = igosFuncCallback;
 using ELVEVIO;
 
 namespace Escape
@@ -84,7 +82,7 @@ namespace Escape
             m_bLoaded = false;
         }
 
-        public override void LoadData(n_FileManager.FileIO pFile)
+        public override void LoadData(FileIO pFile)
         {
             // This runs once until ClearObjects resets the flag; otherwise the position shifts
             // below would add up on every load.

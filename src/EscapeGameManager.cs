@@ -486,7 +486,7 @@ namespace Escape
                 case eGameState.GAME_STATE_LOADING:
                     if (ViewManager.getInstance().isCurrentView(GetHudView(eView.VIEW_GAME)))
                     {
-                        GetHudView(eView.VIEW_GAME).initImages();
+                        ((itrBaseView)GetHudView(eView.VIEW_GAME)).initImages();
                     }
                     else
                     {
@@ -588,7 +588,7 @@ namespace Escape
                     m_iLastSolutionSeed = getLevelSeed();
                     if (ViewManager.getInstance().isCurrentView(GetHudView(eView.VIEW_GAME)))
                     {
-                        GetHudView(eView.VIEW_GAME).initImages();
+                        ((itrBaseView)GetHudView(eView.VIEW_GAME)).initImages();
                     }
                     else
                     {
@@ -618,7 +618,7 @@ namespace Escape
         /// </summary>
         private void updateAutoMoveBackward(byte[] pList, int iListSize)
         {
-            if (escPlayer.eControlState.CONTROL_AUTO !=
+            if (escPlayer.PLAYER_CTRL_STATE_STOP !=
                 m_pPlayer.m_eControlState || iListSize <= m_pPlayer.m_iTilesJumped || m_iMovesIndex <= 0)
             {
                 return;
@@ -651,7 +651,7 @@ namespace Escape
         /// </summary>
         private void updateAutoMoveForward(byte[] pList, int iListSize)
         {
-            if (escPlayer.eControlState.CONTROL_AUTO != m_pPlayer.m_eControlState || iListSize <= m_pPlayer.m_iTilesJumped)
+            if (escPlayer.PLAYER_CTRL_STATE_STOP != m_pPlayer.m_eControlState || iListSize <= m_pPlayer.m_iTilesJumped)
             {
                 return;
             }
@@ -847,7 +847,7 @@ namespace Escape
 
                         if (ViewManager.getInstance().isCurrentView(this.m_pEscapeView[(int)eView.VIEW_GAME]))
                         {
-                            m_pEscapeView[(int)eView.VIEW_GAME].close();
+                            ((itrBaseView)m_pEscapeView[(int)eView.VIEW_GAME]).close();
                         }
                         ViewManager.getInstance().pushView(GetHudView(eView.VIEW_SELECT_MODE), false);
                         setGameState(eGameState.GAME_STATE_MENU);
@@ -983,7 +983,7 @@ namespace Escape
 
             // This condition must match the one used when writing moves below, or the size and the
             // data written disagree.
-            if ((m_pPlayer.GetState() != escPlayer.eState.STATE_STUCK) || (m_bTerminatingApp))
+            if ((m_pPlayer.GetState() != escPlayer.PLAYER_STATE_DEAD_LOSS) || (m_bTerminatingApp))
             {
                 iSize += (uint)m_pPlayer.m_iTilesJumped;
             }
@@ -1021,7 +1021,7 @@ namespace Escape
 
             // A stuck player is saved with zero moves, so resuming starts the level fresh rather
             // than back in the stuck position.
-            if (m_pPlayer.GetState() == escPlayer.eState.STATE_STUCK && !m_bTerminatingApp) //Always save progress data instead of deleting it
+            if (m_pPlayer.GetState() == escPlayer.PLAYER_STATE_DEAD_LOSS && !m_bTerminatingApp) //Always save progress data instead of deleting it
             {
                 pFile.writeInt(0);
             }
@@ -1282,12 +1282,12 @@ namespace Escape
 
         public override void soundMenuBack()
         {
-            EngineManager.Instance.GetAudioManager().PlaySound((int)EngineManager.eBaseSound.BASE_SOUND_MENU_2);
+            EngineManager.Instance.GetAudioManager().PlaySound((int)AudioConstants.AUDIO_EFFECTS_CLICK);
         }
 
         public override void soundMenuForward()
         {
-            EngineManager.Instance.GetAudioManager().PlaySound((int)EngineManager.eBaseSound.BASE_SOUND_MENU_2);
+            EngineManager.Instance.GetAudioManager().PlaySound((int)AudioConstants.AUDIO_EFFECTS_CLICK);
         }
 
         public void initGameAssets()
@@ -1339,7 +1339,7 @@ namespace Escape
             {
                 for (int i = 0; i <= (triangleSize - j); ++i)
                 {
-                    getGrid(m_iBoardSizeMinX + j, m_iBoardSizeMinY + i).SetState(escTile.eState.STATE_EMPTY);
+                    getGrid(m_iBoardSizeMinX + j, m_iBoardSizeMinY + i).SetState(escTile.TILE_STATE_OFF);
                 }
             }
 
@@ -1347,7 +1347,7 @@ namespace Escape
             {
                 for (int i = 0; i <= (triangleSize - j); ++i)
                 {
-                    getGrid(m_iBoardSizeMaxX - j - 1, m_iBoardSizeMinY + i).SetState(escTile.eState.STATE_EMPTY);
+                    getGrid(m_iBoardSizeMaxX - j - 1, m_iBoardSizeMinY + i).SetState(escTile.TILE_STATE_OFF);
                 }
             }
 
@@ -1355,7 +1355,7 @@ namespace Escape
             {
                 for (int i = 0; i <= (triangleSize - j); ++i)
                 {
-                    getGrid(m_iBoardSizeMinX + j, m_iBoardSizeMaxY - i - 1).SetState(escTile.eState.STATE_EMPTY);
+                    getGrid(m_iBoardSizeMinX + j, m_iBoardSizeMaxY - i - 1).SetState(escTile.TILE_STATE_OFF);
                 }
             }
 
@@ -1363,7 +1363,7 @@ namespace Escape
             {
                 for (int i = 0; i <= (triangleSize - j); ++i)
                 {
-                    getGrid(m_iBoardSizeMaxX - j - 1, m_iBoardSizeMaxY - i - 1).SetState(escTile.eState.STATE_EMPTY);
+                    getGrid(m_iBoardSizeMaxX - j - 1, m_iBoardSizeMaxY - i - 1).SetState(escTile.TILE_STATE_OFF);
                 }
             }
         }
@@ -1434,7 +1434,7 @@ namespace Escape
 
                 m_pPlayer.Init(iPlayerX, iPlayerY);
                 escTile pCurrentTile = getGrid(iPlayerX, iPlayerY);
-                pCurrentTile.SetState(escTile.eState.STATE_USED);
+                pCurrentTile.SetState(escTile.TILE_STATE_ON);
                 // The first pair in the level file is where the player starts. It gets the highest
                 // ID, iNumberOfMoves, and each later pair gets the next lower ID, down to 1.
                 pCurrentTile.m_iTileID = iNumberOfMoves;
@@ -1449,7 +1449,7 @@ namespace Escape
                     iPlayerY = pInputStream.readByte();
 
                     pCurrentTile = getGrid(iPlayerX, iPlayerY);
-                    pCurrentTile.SetState(escTile.eState.STATE_USED);
+                    pCurrentTile.SetState(escTile.TILE_STATE_ON);
                     pCurrentTile.m_iTileID = iJump;
 
                     // The direction codes come from the step between consecutive file positions.
@@ -1636,8 +1636,8 @@ namespace Escape
                 iX = (int)EngineManager.Instance.GetRandomNumber().fastRandFloat(m_iBoardSizeMinX, m_iBoardSizeMaxX);
                 iY = (int)EngineManager.Instance.GetRandomNumber().fastRandFloat(m_iBoardSizeMinY - 1, m_iBoardSizeMaxY - 1);
                 pCurrentTile = getGrid(iX, iY);
-            } while (pCurrentTile.GetState() == escTile.eState.STATE_EMPTY);
-            pCurrentTile.SetState(escTile.eState.STATE_USED);
+            } while (pCurrentTile.GetState() == escTile.TILE_STATE_OFF);
+            pCurrentTile.SetState(escTile.TILE_STATE_ON);
 
             // 99 matches no direction code, so any direction is allowed on the first jump.
             byte iPrevDir = 99; // A bogus starting direction
@@ -1708,7 +1708,7 @@ namespace Escape
                             m_iMoveSolutionList[lastValidJump] = direction[dirCount];
 
                             pCurrentTile = getGrid(iX, iY);
-                            pCurrentTile.SetState(escTile.eState.STATE_USED);
+                            pCurrentTile.SetState(escTile.TILE_STATE_ON);
                             pCurrentTile.m_iTileID = ++lastValidJump;
 
                             nextTileValid = true;
@@ -1798,7 +1798,7 @@ namespace Escape
             }
 
             // The landing tile is tested on its own because the loop below lets empty tiles pass.
-            if (escTile.eState.STATE_AVAILABLE != getGrid(finalCheckX, finalCheckY).GetState())
+            if (escTile.TILE_STATE_INACTIVE != getGrid(finalCheckX, finalCheckY).GetState())
             {
                 return false;
             }
@@ -1807,7 +1807,7 @@ namespace Escape
             {
                 for (int iTileY = iMinY; iTileY <= iMaxY; ++iTileY)
                 {
-                    if (escTile.eState.STATE_USED == getGrid(iTileX, iTileY).GetState())
+                    if (escTile.TILE_STATE_ON == getGrid(iTileX, iTileY).GetState())
                     {
                         return false;
                     }
@@ -1877,7 +1877,7 @@ namespace Escape
                 case EscapeGameManager.eGameMode.GAME_MODE_INTRO:
                 case EscapeGameManager.eGameMode.GAME_MODE_INTRO_2:
                 case EscapeGameManager.eGameMode.GAME_MODE_INTRO_3:
-                    if (escPlayer.eState.STATE_FINISHED == m_pPlayer.GetState())
+                    if (escPlayer.PLAYER_STATE_DEAD_WIN == m_pPlayer.GetState())
                     {
                         m_bLevelIntroCompleted[getLevelNum()] = true;
                     }
@@ -1904,7 +1904,7 @@ namespace Escape
                     //We need to avoid counting
                     //victory if a replay is repeated, or if the
                     //player is watching the solution
-                    if ((escPlayer.eState.STATE_FINISHED == m_pPlayer.GetState()) &&
+                    if ((escPlayer.PLAYER_STATE_DEAD_WIN == m_pPlayer.GetState()) &&
                         (m_iLastScoredSeed != getLevelSeed()) &&
                         (m_iLastSolutionSeed != getLevelSeed()))
                     {

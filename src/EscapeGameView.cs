@@ -338,7 +338,7 @@ namespace Escape
 		~EscapeGameView()
 		{
 			ClearObjects();
-			ELVEVIO.FileIO.close(m_pMemoryStream);
+			Escape.FileIO.close(m_pMemoryStream);
 		}
 
 		public void Pause()

@@ -93,16 +93,16 @@ namespace Escape
             base.LoadData(pFile);
 
             itrUIObjectButton pObj = (itrUIObjectButton)getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btResume"));
-            pObj.setTitle(EngineManager.Instance.GetString((uint)StringConstants.TXT_CONTINUE));
+            pObj.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_RESUME));
 
             pObj = (itrUIObjectButton)getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btNewGame"));
-            pObj.setTitle(EngineManager.Instance.GetString((uint)StringConstants.TXT_NEWGAME));
+            pObj.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_NEW_GAME));
 
             itrUIObjectText pObjText = (itrUIObjectText)getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtPrevLevel"));
-            pObjText.setText(EngineManager.Instance.GetString((uint)StringConstants.TXT_SAVED_GAME));
+            pObjText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_PREV_SAVE_FOUND));
 
             pObjText = (itrUIObjectText)getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtResume"));
-            pObjText.setText(EngineManager.Instance.GetString((uint)StringConstants.TXT_RESUME_SAVED_GAME));
+            pObjText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_PREV_WANT_TO_RESUME));
 
             m_bLoaded = true;
         }

@@ -4,8 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 
-using Microsoft.Phone.Shell;
-
 //
 //  This wrapper class exists in order to add support for loading assets from virtual content folders
 //  located within your project.  It is written in such a way to be portable to any component library project
@@ -15,6 +13,9 @@ namespace Escape
 {
     public partial class FlexibleContentManager : ContentManager
     {
+        ExclusiveContentReader m_pContentHelper;
+        bool m_bDebugContentExceptions;
+        public bool OutputLog { get; set; }
 
         #region Constructor
         public FlexibleContentManager(IServiceProvider serviceProvider, string rootDirectory) : base(serviceProvider, rootDirectory)

@@ -10,13 +10,8 @@ namespace Escape
     /// ContentManager subclass whose extra method loads an asset without going through the
     /// manager's cache.
     /// </summary>
-    public class FlexibleContentManager : ContentManager
+    public partial class FlexibleContentManager : ContentManager
     {
-        public FlexibleContentManager(IServiceProvider serviceProvider, string rootDirectory)
-        : base(serviceProvider, rootDirectory)
-        {
-        }
-
         /// <summary>
         /// ReadAsset skips the cache, so every call loads a fresh instance, and the base Unload
         /// does not track it; the caller owns it and must dispose it.

@@ -80,8 +80,8 @@ namespace Escape
                 return null;
 
             // Now set up delegates
-            pView.setFunction(new itrBaseView.FUNC_PTR(okPressed), ELVEVIO.elvevioHash.hashValue("okPressed"));
-            pView.setFunction(new itrBaseView.FUNC_PTR(cancelPressed), ELVEVIO.elvevioHash.hashValue("cancelPressed"));
+            pView.setFunction(new FUNC_PTR(okPressed), ELVEVIO.elvevioHash.hashValue("okPressed"));
+            pView.setFunction(new FUNC_PTR(cancelPressed), ELVEVIO.elvevioHash.hashValue("cancelPressed"));
 
             EscapeGameManager.getInstance().LoadHudView(pView, EngineManager.Instance.getUiConfigFilename(7));
 
@@ -139,8 +139,8 @@ namespace Escape
             // The single-button layouts place OK at its own X but at the description's Y.
             m_vOkCentrePosition = new Vector2(m_vOkPosition.X, m_pTxtDescription.getPosition().Y);
 
-            m_pBtnOk.setTitle(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_OK));
-            m_pBtnCancel.setTitle(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_CANCEL));
+            m_pBtnOk.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM));
+            m_pBtnCancel.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CANCEL));
 
             // Text stays empty until a popup type or an explicit setter fills it.
             m_pTxtDescription.setText(null);
@@ -182,8 +182,8 @@ namespace Escape
 
             m_pBtnOk.setHidden(true);
             m_pBtnCancel.setHidden(true);
-            m_pBtnOk.setTitle(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_OK));
-            m_pBtnCancel.setTitle(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_CANCEL));
+            m_pBtnOk.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM));
+            m_pBtnCancel.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CANCEL));
             // Cancel gets the same frame size as OK.
             m_pBtnCancel.setFrame(m_pBtnOk.getDimensions().X, m_pBtnOk.getDimensions().Y);
             m_pBtnOk.setPosition(m_vOkPosition);
@@ -246,9 +246,9 @@ namespace Escape
                     // A lone OK button is moved to the centred position. releaseImages moves it
                     // back.
                     m_pBtnOk.setPosition(m_vOkCentrePosition);
-                    m_pTxtTitle.setText(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_INTRO_POPUP_TITLE));
-                    m_pBtnOk.setTitle(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_OK));
-                    m_pTxtDescription.setText(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_INTRO_POPUP_DESCRIPTION));
+                    m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_INTRO_LEVELS_COMPLETE));
+                    m_pBtnOk.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM));
+                    m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_INTRO_COMPLETE));
                     break;
                 }
                 case ePopupType.POPUP_TRIAL_FEATURE_NOT_AVAILABLE:
@@ -259,10 +259,10 @@ namespace Escape
                     m_pBtnOk.setPosition(m_vOkPosition);
                     m_pBtnCancel.setPosition(m_vCancelPosition);
                     // The title is upper-cased here, unlike the one-button popups.
-                    m_pTxtTitle.setText(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_IAP_FEATURE_UNAVAILABLE).ToUpper());
-                    m_pBtnOk.setTitle(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_BUY_NOW));
-                    m_pBtnCancel.setTitle(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_MAYBE_LATER));
-                    m_pTxtDescription.setText(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_IAP_FEATURE_UNAVAILABLE_DESC));
+                    m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_TRIAL_VERSION).ToUpper());
+                    m_pBtnOk.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_UPGRADE));
+                    m_pBtnCancel.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_LATER));
+                    m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_FEATURE_NOT_AVAIL));
                     break;
                 }
                 case ePopupType.POPUP_TRIAL_UPSELL:
@@ -272,10 +272,10 @@ namespace Escape
 
                     m_pBtnOk.setPosition(m_vOkPosition);
                     m_pBtnCancel.setPosition(m_vCancelPosition);
-                    m_pTxtTitle.setText(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_IAP_TRIAL_UPSELL).ToUpper());
-                    m_pBtnOk.setTitle(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_BUY_NOW));
-                    m_pBtnCancel.setTitle(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_MAYBE_LATER));
-                    m_pTxtDescription.setText(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_IAP_TRIAL_UPSELL_DESC));
+                    m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_UPSELL).ToUpper());
+                    m_pBtnOk.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_UPGRADE));
+                    m_pBtnCancel.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_LATER));
+                    m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_UPSELL));
                     break;
                 }
                 case ePopupType.POPUP_PURCHASES_DISABLED:
@@ -284,9 +284,9 @@ namespace Escape
                     m_pBtnCancel.setHidden(true);
 
                     m_pBtnOk.setPosition(m_vOkCentrePosition);
-                    m_pBtnOk.setTitle(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_OK));
-                    m_pTxtTitle.setText(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_PARENTAL_POPUP_TITLE));
-                    m_pTxtDescription.setText(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_PARENTAL_POPUP_PURCHASES_DESCRIPTION));
+                    m_pBtnOk.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM));
+                    m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_ERROR));
+                    m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_PURCHASES_DISABLED));
                     break;
                 }
                 case ePopupType.POPUP_NETWORKING_DISABLED:
@@ -295,9 +295,9 @@ namespace Escape
                     m_pBtnCancel.setHidden(true);
 
                     m_pBtnOk.setPosition(m_vOkCentrePosition);
-                    m_pBtnOk.setTitle(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_OK));
-                    m_pTxtTitle.setText(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_PARENTAL_POPUP_TITLE));
-                    m_pTxtDescription.setText(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_PARENTAL_POPUP_NETWORK_DESCRIPTION));
+                    m_pBtnOk.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM));
+                    m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_ERROR));
+                    m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_NETWORK_DISABLED));
                     break;
                 }
                 case ePopupType.POPUP_UNKNOWN_ERROR:
@@ -306,8 +306,8 @@ namespace Escape
                     m_pBtnCancel.setHidden(true);
 
                     m_pBtnOk.setPosition(m_vOkCentrePosition);
-                    m_pBtnOk.setTitle(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_OK));
-                    m_pTxtTitle.setText(EngineManager.Instance.GetString((uint)AppStringIndex.APP_STRING_PARENTAL_POPUP_TITLE));
+                    m_pBtnOk.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_CONFIRM));
+                    m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_ERROR));
                      break;
                 }
             }

@@ -12,7 +12,6 @@ using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Media;
 
 using Microsoft.Phone.Shell;
-using Microsoft.Phone.Controls;
 using Microsoft.Phone.Tasks;
 
 using Escape.Utility;
@@ -614,7 +613,7 @@ public class MainApp : Microsoft.Xna.Framework.Game
 	// on windows phone 7, if the user is suspending, this is called (dev testing, manually stopping, not a normal close)
 	// and right before it is called, all generated textures are destroyed (renderer->shutdown() basically)
 	// in order to counter this, we dont load unmanaged content (generated text, render targets) until after the device is created
-	protected override void OnExiting( object sender, System.EventArgs args )
+	protected override void OnExiting( object sender, ExitingEventArgs args )
 	{
 		// EngineManager.Instance can still be null if the app exits before Initialize.
 		if(EngineManager.Instance != null)

@@ -8,8 +8,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
 
 namespace Escape {
     /// <summary>
@@ -68,7 +66,7 @@ namespace Escape {
             }
             // Layout loading happens here at creation, so LoadData has already run before the view
             // is first shown.
-            EscapeGameManager.getInstance().LoadHudView(pView, EngineManager.Instance.getUiConfigFilename((int)(SpriteConstants.eCONFIG.CONFIG_OPTIONS)));
+            EscapeGameManager.getInstance().LoadHudView(pView, EngineManager.Instance.getUiConfigFilename((int)(UIConstants.UICONFIG_OPTIONSMENU)));
             return pView;
 
         }
@@ -109,7 +107,7 @@ namespace Escape {
             base.LoadData(pFile);
 
             itrUIObjectButton pButton = getButtonByName(elvevioHash.hashValue("m_btBack"));
-            pButton.setTitle(EngineManager.Instance.GetString((int)(TextConstants.ORDER.OPTIONS_BACK)));
+            pButton.setTitle(EngineManager.Instance.GetString((int)(TextConstants.TEXT_BUTTON_BACK)));
             m_pTxt[(int)eText.TXT_SOUND] = getTextByName(elvevioHash.hashValue("soundText"));
             m_pTxt[(int)eText.TXT_CREDITS] = getTextByName(elvevioHash.hashValue("aboutText"));
 

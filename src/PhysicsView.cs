@@ -156,7 +156,7 @@ namespace Escape
 		{
             if( m_eGameState != eGameState.STATE_NORMAL )
             {
-                HudView hudView = EngineManager.Instance.GetHud();
+                itrHudView hudView = EngineManager.Instance.GetHud();
 				if(hudView != null)
 				{
 					hudView.ResetInput();
@@ -183,7 +183,7 @@ namespace Escape
 		{
             if( m_eGameState != eGameState.STATE_NORMAL )
             {
-                HudView hudView = EngineManager.Instance.GetHud();
+                itrHudView hudView = EngineManager.Instance.GetHud();
 				if(hudView != null)
 				{
 					hudView.ResetInput();
@@ -203,7 +203,7 @@ namespace Escape
 		{
             if( m_eGameState != eGameState.STATE_NORMAL )
             {
-                HudView hudView = EngineManager.Instance.GetHud();
+                itrHudView hudView = EngineManager.Instance.GetHud();
 				if(hudView != null)
 				{
 					hudView.ResetInput();
@@ -445,7 +445,7 @@ namespace Escape
 			// raised for a checkpoint reload keeps textures loaded for exactly one swap.
 			EngineManager.Instance.g_bReloadCheckpoint = false;
 
-			HudView hudView = EngineManager.Instance.GetHud();
+			itrHudView hudView = EngineManager.Instance.GetHud();
 			if(hudView != null)
 			{
 				hudView.ResetInput();
@@ -461,7 +461,7 @@ namespace Escape
 			if(EngineManager.Instance.g_bReloadCheckpoint == false)
 			{
 				// Unload textures
-				SpriteLibrary pSpriteLibrary = EngineManager.Instance.GetSpriteLibrary();
+				elvevioSpriteLibrary pSpriteLibrary = EngineManager.Instance.GetSpriteLibrary();
 				pSpriteLibrary.unloadTextures(EngineManager.Instance.GetGameManager().getSkippedUnloadTexture());
 			}
 		}

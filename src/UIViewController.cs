@@ -25,6 +25,7 @@ namespace Escape
 			
 		}
 		
+		public SpriteBatch getSpriteBatch { get; }
 		
 		
 		

@@ -39,6 +39,15 @@ namespace Escape
 
 		public const byte PLAYER_CTRL_STATE_STOP = 4;
 
+		public enum eDirection
+		{
+			DIRECTION_RIGHT = 0,
+			DIRECTION_LEFT = 1,
+			DIRECTION_DOWN = 2,
+			DIRECTION_UP = 3,
+			DIRECTION_COUNT = 4,
+		};
+
 		public const sbyte PLAYER_ANIM_NONE = -1;
 
 		public const sbyte PLAYER_ANIM_IDLE_1 = 0;

@@ -38,6 +38,7 @@ namespace Escape
         protected Vector2 m_vDimensions;
 
         protected bool m_bFlag;
+        protected bool m_bHidden;
         protected float m_fRotatedAngle;
 
         /// <summary>
@@ -163,6 +164,11 @@ namespace Escape
         public itrHudView getParent()
         {
             return m_pParent;
+        }
+
+        public bool isHidden()
+        {
+            return m_bHidden;
         }
 
 

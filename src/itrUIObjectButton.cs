@@ -172,9 +172,9 @@ namespace Escape
         public override void Render(BasicEffect pEffect)
         {
             // The textured path needs a normal texture even to draw the press-down image. Without
-            // a normal texture, the plain tinted quad is drawn instead. When q is set, only the
+            // a normal texture, the plain tinted quad is drawn instead. When m_bHidden is set, only the
             // title text is drawn.
-            if (m_pTextureNormal != null && !q)
+            if (m_pTextureNormal != null && !m_bHidden)
             {
                 // second, handle image button
                 float oldAlpha = m_fAlpha;
@@ -316,7 +316,7 @@ namespace Escape
                 }
  
             }
-            else if (!q)
+            else if (!m_bHidden)
             {
                 float oldAlpha = m_fAlpha;
 
@@ -405,7 +405,7 @@ namespace Escape
                 if( it.State == TouchLocationState.Pressed )
                 {
                     Vector2 touchLocation = it.Position;
-                    if( !q && m_bEnabled == true && PointInside( touchLocation.Y , touchLocation.X ) == true )
+                    if( !m_bHidden && m_bEnabled == true && PointInside( touchLocation.Y , touchLocation.X ) == true )
                     {
                         // Only the first finger on the button is tracked here, and only it fires
                         // Began. A second finger that lands while one is held is ignored and does
@@ -458,7 +458,7 @@ namespace Escape
 
                     
 
-                    if (!q && m_bEnabled == true && PointInside(touchLocation.Y, touchLocation.X) == true)
+                    if (!m_bHidden && m_bEnabled == true && PointInside(touchLocation.Y, touchLocation.X) == true)
                     {
                         bool alreadyExists = false;
                         int pressDownCount = m_vPressDownIds.Count;
@@ -497,7 +497,7 @@ namespace Escape
                     else
                     {
                         // A tracked finger that slides off the button, or any finger moving while
-                        // the button is disabled or q is set, is dropped from the pressed set. End
+                        // the button is disabled or m_bHidden is set, is dropped from the pressed set. End
                         // fires only when the last tracked finger leaves. End-outside is never
                         // invoked on this path.
                         int foundIndex = -1;
@@ -564,7 +564,7 @@ namespace Escape
                                 m_iY = (int)touchLocation.Y;
                                 m_functionCallbackEnd.Invoke(this);
                             }
-                            if( !q && m_bEnabled == true && PointInside( touchLocation.Y , touchLocation.X ) == true )
+                            if( !m_bHidden && m_bEnabled == true && PointInside( touchLocation.Y , touchLocation.X ) == true )
                             {
                                 if (m_functionCallbackEndInside != null)
                                 {
@@ -597,7 +597,7 @@ namespace Escape
                 if (it.State == TouchLocationState.Moved)
                 {
                     Vector2 touchLocation = it.Position;
-                    if( !q && m_bEnabled == true && PointInside( touchLocation.Y, touchLocation.X ) == true )
+                    if( !m_bHidden && m_bEnabled == true && PointInside( touchLocation.Y, touchLocation.X ) == true )
                     {
                         bValid = true;
                     }

@@ -7,8 +7,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
 
 namespace Escape {
     /// <summary>
@@ -35,6 +33,7 @@ namespace Escape {
 
         private float m_fHalfWidth;
         private float m_fThirdHalfWidth;
+        private float m_left, m_right, m_top, m_bottom;
 
         private Vector2 m_vTouchDown = Vector2.Zero;
         private Vector2 m_vTouchMove = Vector2.Zero;
