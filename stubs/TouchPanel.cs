@@ -1,7 +1,8 @@
 // Stand-in for the phone's touch screen (XNA's Microsoft.Xna.Framework.Input.Touch.TouchPanel).
 // MonoGame DesktopGL makes no touches from the mouse, so this class takes MonoGame's full name in
 // the game's own compilation, where the compiler prefers it (warning CS0436). The left mouse button
-// is one finger, in window pixels (the window is the phone's 480x800 portrait screen).
+// is one finger. The window is the phone's 480x800 portrait screen showing the landscape game turned
+// (Program.PhoneScreen), so a window pixel is turned back into the game's 800x480 landscape pixels.
 using System;
 using System.Collections.Generic;
 
@@ -28,7 +29,7 @@ namespace Microsoft.Xna.Framework.Input.Touch
             TouchLocationState eState = !bWasDown ? TouchLocationState.Pressed
                 : (bDown ? TouchLocationState.Moved : TouchLocationState.Released);
             return new TouchCollection(new TouchLocation[] {
-                new TouchLocation(MOUSE_TOUCH_ID, eState, new Vector2(oMouse.X, oMouse.Y)) });
+                new TouchLocation(MOUSE_TOUCH_ID, eState, new Vector2(Escape.Program.SCREEN_HEIGHT - oMouse.Y, oMouse.X)) });
         }
     }
 

@@ -22,7 +22,7 @@ namespace DataGen
         /// stands, so X = v and Y = 800 - u, and texts are turned back a quarter (their angle is
         /// negated when applied, images' is not).
         /// </summary>
-        static readonly bool m_bUpright = false;
+        static readonly bool m_bUpright = true;
 
         const int TYPE_BUTTON = 1;
         const int TYPE_IMAGE = 2;
