@@ -64,7 +64,7 @@ namespace DataGen
         // Tile sprites per difficulty, nearly filling a grid cell, and their colours
         static readonly int[,] g_pTileSize = { { 32, 22 }, { 48, 28 }, { 56, 40 } };
         const int TL_LIT = 0, TL_GLOW = 1, TL_FADING = 2, TL_DARK = 3;
-        static readonly uint[] g_pTileColour = { 0x9CC8E8, 0xE8F4FF, 0x5A7C96, 0x24323E };
+        static readonly uint[] g_pTileColour = { 0x3C8CD0, 0x86BCE8, 0x5A7C96, 0x24323E };
 
         // Victory and defeat are drawn under the player at its position
         const int OVERLAY_W = 40, OVERLAY_H = 30;
