@@ -1944,9 +1944,16 @@ namespace Escape
             return pState;
         }
 
+        /// <summary>
+        /// Kept only at the menu, where a tombstoned start comes back; a game that was only left
+        /// is still on screen and needs no resume.
+        /// </summary>
         public void setTombstoneState(EscapeTombstoneState pState)
         {
-            m_pTombstoneState = pState;
+            if (m_eGameState == eGameState.GAME_STATE_MENU)
+            {
+                m_pTombstoneState = pState;
+            }
         }
 
         //Public

@@ -687,8 +687,12 @@ public class MainApp : Microsoft.Xna.Framework.Game
 
     private void MainApp_OnApplicationActivated(object sender, ActivatedEventArgs e)
     {
-    	// Coming back from tombstoning skips the splash, because Launching does not run.
-    	m_eMainAppState = eMainAppState.MAINAPP_STATE_NORMAL;
+    	// Coming back from tombstoning skips the splash, because Launching does not run; a splash
+    	// still up (the game was only left, not tombstoned) ends by its tap or timer.
+    	if( m_pTELTEVELSplashScreen == null )
+    	{
+    		m_eMainAppState = eMainAppState.MAINAPP_STATE_NORMAL;
+    	}
     	
         // The key is missing when the process was kept alive, so restore only when it is present.
         if (PhoneApplicationService.Current.State.ContainsKey("TransientState"))

@@ -44,7 +44,12 @@ namespace Escape.Tests
         /// <summary>
         /// What the start showed (job 1), seen by the first test that needs the main menu.
         /// </summary>
-        public bool m_bSplashAtStart, m_bSplashAfterASecond, m_bNormalAfterTap, m_bMenuAfterLoad;
+        public bool m_bSplashAtStart, m_bSplashAfterASecond, m_bSplashAfterFocus, m_bNormalAfterTap, m_bMenuAfterLoad;
+
+        /// <summary>
+        /// How many times MonoGame ended the game (its Exiting event, raised by MainApp.OnExiting).
+        /// </summary>
+        public int m_iExits;
 
         public GameFixture()
         {
@@ -59,6 +64,7 @@ namespace Escape.Tests
                     if (pStore.FileExists(sName)) pStore.DeleteFile(sName);
                 }
                 m_pApp = Program.createInstance();
+                m_pApp.Exiting += delegate { ++m_iExits; };
                 // Game logic advances a fixed step per Update (PhysicsView.update), so frames need
                 // not wait on the clock.
                 m_pApp.IsFixedTimeStep = false;
@@ -66,9 +72,12 @@ namespace Escape.Tests
             });
         }
 
+        /// <summary>
+        /// The game is left to the process's end: disposing it shuts MonoGame's sound down, which
+        /// the audio tests after this collection still use.
+        /// </summary>
         public void Dispose()
         {
-            Do(delegate { m_pApp.Dispose(); });
             m_pWork.CompleteAdding();
         }
 
@@ -160,7 +169,7 @@ namespace Escape.Tests
         {
             touch(TouchLocationState.Pressed, vTouch);
             touch(TouchLocationState.Released, vTouch);
-            Frames(3);
+            Frames(2);
         }
 
         public itrUIObjectButton Button(itrHudView pView, string sName)
@@ -212,8 +221,9 @@ namespace Escape.Tests
         // ------------------------------------------------------------------ flows
 
         /// <summary>
-        /// The first call sees the splash out (job 1): it stays without a tap, a tap ends it, the
-        /// loading overlay goes and the main menu shows.
+        /// The first call sees the splash out (job 1): it stays without a tap, and when the window
+        /// loses focus and gets it back; a tap ends it, the loading overlay goes and the main menu
+        /// shows.
         /// </summary>
         public void EnsureStarted()
         {
@@ -226,6 +236,10 @@ namespace Escape.Tests
             Stopwatch pClock = Stopwatch.StartNew();
             Until(delegate { return pClock.ElapsedMilliseconds > 1000; }, 100000);
             m_bSplashAfterASecond = m_pApp.getMainAppState() == MainApp.eMainAppState.MAINAPP_STATE_TELTEVEL_SCREEN;
+            SetWindowActive(true);
+            SetWindowActive(false);
+            SetWindowActive(true);
+            m_bSplashAfterFocus = m_pApp.getMainAppState() == MainApp.eMainAppState.MAINAPP_STATE_TELTEVEL_SCREEN;
             TapTouch(new Vector2(400, 240));
             m_bNormalAfterTap = m_pApp.getMainAppState() == MainApp.eMainAppState.MAINAPP_STATE_NORMAL;
             m_bMenuAfterLoad = Until(delegate
@@ -302,6 +316,20 @@ namespace Escape.Tests
             WaitPlay("the intro level");
         }
 
+        /// <summary>
+        /// Pause, Next until a level not completed before (a win there counts).
+        /// </summary>
+        public void NextUntilNotCompleted()
+        {
+            for (int i = 0; i < 20 && !Game.getScoreValid(); ++i)
+            {
+                Pause();
+                Tap(EscapeGameManager.eView.VIEW_PAUSE, "m_btNext");
+                WaitPlay("the next level");
+            }
+            Assert.True(Game.getScoreValid(), "an intro level not completed yet");
+        }
+
         public void StartRandom(string sModeButton)
         {
             ToSelectMode();
@@ -323,7 +351,7 @@ namespace Escape.Tests
             Pause();
             Tap(EscapeGameManager.eView.VIEW_PAUSE, "m_btQuitGame");
             Frames(2);
-            Assert.True(Current == Game.MainMenu, "main menu after Quit");
+            Assert.True(Current == Game.MainMenu, "main menu after Quit, not " + Current.GetType().Name);
         }
 
         /// <summary>
@@ -346,7 +374,7 @@ namespace Escape.Tests
         }
 
         /// <summary>
-        /// The window closing (MonoGame's Game.DoExiting, as its run loop calls it: MainApp.OnExiting).
+        /// The window closing: MonoGame's Game.Exit, which ends the frame with MainApp.OnExiting.
         /// The test process lives on, as a new start would: the game's one-way terminating flag is
         /// cleared after.
         /// </summary>
@@ -354,8 +382,8 @@ namespace Escape.Tests
         {
             Do(delegate
             {
-                typeof(Microsoft.Xna.Framework.Game).GetMethod("DoExiting", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(m_pApp, null);
+                m_pApp.Exit();
+                m_pApp.RunOneFrame();
             });
             typeof(EscapeGameManager).GetField("m_bTerminatingApp", BindingFlags.Instance | BindingFlags.NonPublic)
                 .SetValue(Game, false);
@@ -375,17 +403,122 @@ namespace Escape.Tests
             });
             Frames(2);
         }
+    }
+
+    /// <summary>
+    /// The level as it stands on screen (EscapeGameManager.getGrid, getPlayer): its stored answer
+    /// (the tiles' ids: play runs from the highest down), and a search for a losing line by the
+    /// game's rule: a hop goes to the nearest lit tile in the line, the tile left goes dark, never
+    /// straight back. Directions as escPlayer's control states: 0 left, 1 right, 2 up, 3 down.
+    /// </summary>
+    public class Board
+    {
+        private static readonly int[] DX = { -1, 1, 0, 0 };
+        private static readonly int[] DY = { 0, 0, -1, 1 };
+
+        public readonly bool[] m_bLit = new bool[144];
+        public readonly int[] m_iID = new int[144];
+        public int m_iX, m_iY;
+
+        public static Board Read()
+        {
+            EscapeGameManager pGame = EscapeGameManager.getInstance();
+            Board pBoard = new Board();
+            for (int y = 0; y < 12; ++y)
+            {
+                for (int x = 0; x < 12; ++x)
+                {
+                    pBoard.m_bLit[y * 12 + x] = pGame.getGrid(x, y).GetState() == escTile.TILE_STATE_ON;
+                    pBoard.m_iID[y * 12 + x] = pGame.getGrid(x, y).m_iTileID;
+                }
+            }
+            Vector2 vPos = pGame.getPlayer().GetGridPos();
+            pBoard.m_iX = (int)vPos.X;
+            pBoard.m_iY = (int)vPos.Y;
+            return pBoard;
+        }
+
+        public int LitCount()
+        {
+            int iCount = 0;
+            foreach (bool b in m_bLit) if (b) ++iCount;
+            return iCount;
+        }
+
+        public string Key()
+        {
+            char[] pKey = new char[144];
+            for (int i = 0; i < 144; ++i) pKey[i] = m_bLit[i] ? '#' : '.';
+            return new string(pKey) + "@" + m_iX + "," + m_iY;
+        }
+
+        private int target(int iX, int iY, int iDir)
+        {
+            for (int x = iX + DX[iDir], y = iY + DY[iDir]; x >= 0 && x < 12 && y >= 0 && y < 12; x += DX[iDir], y += DY[iDir])
+            {
+                if (m_bLit[y * 12 + x]) return y * 12 + x;
+            }
+            return -1;
+        }
 
         /// <summary>
-        /// True once the game asked MonoGame to end (Game.Exit); the request is then withdrawn so
-        /// the shared game keeps running.
+        /// The hops of the stored answer from where the player stands: the lit tiles by falling id.
         /// </summary>
-        public bool TakeExitRequest()
+        public List<int> Answer()
         {
-            FieldInfo pField = typeof(Microsoft.Xna.Framework.Game).GetField("_shouldExit", BindingFlags.Instance | BindingFlags.NonPublic);
-            bool bExit = (bool)pField.GetValue(m_pApp);
-            pField.SetValue(m_pApp, false);
-            return bExit;
+            List<int> pTiles = new List<int>();
+            for (int i = 0; i < 144; ++i) if (m_bLit[i]) pTiles.Add(i);
+            pTiles.Sort((a, b) => m_iID[b].CompareTo(m_iID[a]));
+            Assert.Equal(m_iY * 12 + m_iX, pTiles[0]);
+            List<int> pMoves = new List<int>();
+            for (int i = 1; i < pTiles.Count; ++i)
+            {
+                int iDX = pTiles[i] % 12 - pTiles[i - 1] % 12, iDY = pTiles[i] / 12 - pTiles[i - 1] / 12;
+                pMoves.Add(iDX < 0 ? 0 : iDX > 0 ? 1 : iDY < 0 ? 2 : 3);
+            }
+            return pMoves;
+        }
+
+        /// <summary>
+        /// Hops that end stuck with more than one tile left.
+        /// </summary>
+        public List<int> FindLoss()
+        {
+            List<int> pMoves = new List<int>();
+            HashSet<string> pDead = new HashSet<string>();
+            int iNodes = 0;
+            return search(m_iX, m_iY, 4, pMoves, pDead, ref iNodes) ? pMoves : null;
+        }
+
+        private bool search(int iX, int iY, int iLast, List<int> pMoves, HashSet<string> pDead, ref int iNodes)
+        {
+            if (++iNodes > 200000) return false;
+            bool bAny = false;
+            string sKey = null;
+            for (int iDir = 0; iDir < 4; ++iDir)
+            {
+                if (iLast != 4 && (iLast ^ 1) == iDir) continue;
+                int iTo = target(iX, iY, iDir);
+                if (iTo < 0) continue;
+                bAny = true;
+                if (sKey == null)
+                {
+                    sKey = new string(System.Array.ConvertAll(m_bLit, b => b ? '#' : '.')) + iX + "," + iY + "," + iLast;
+                    if (pDead.Contains(sKey)) return false;
+                }
+                m_bLit[iY * 12 + iX] = false;
+                pMoves.Add(iDir);
+                bool bFound = search(iTo % 12, iTo / 12, iDir, pMoves, pDead, ref iNodes);
+                m_bLit[iY * 12 + iX] = true;
+                if (bFound) return true;
+                pMoves.RemoveAt(pMoves.Count - 1);
+            }
+            if (!bAny)
+            {
+                return LitCount() > 1;
+            }
+            pDead.Add(sKey);
+            return false;
         }
     }
 }
