@@ -10,19 +10,13 @@ namespace DataGen
     /// Writes gameui.dat, the nine layouts (.cfg, as itrHudView.LoadData and the element classes'
     /// LoadData read them) and en.dat (as TextLibrary reads it).
     /// Layouts are placed on the landscape screen as the player sees it: 800 x 480 pixels, u to the
-    /// right, v up, origin at the bottom left, (u, v) the element's centre. toHud turns that into
-    /// HUD pixels. itrHudView.Render maps HUD (X, Y) to the window's pixel (W - Y, H - X): X runs
-    /// up the window, Y runs to the left.
+    /// right, v up, origin at the bottom left, (u, v) the element's centre. On the game's 800x480
+    /// landscape screen itrHudView.Render maps HUD (X, Y) to the pixel (800 - Y, 480 - X), so
+    /// X = v and Y = 800 - u, and texts are turned back a quarter (their angle is negated when
+    /// applied, images' is not).
     /// </summary>
     static class Layouts
     {
-        /// <summary>
-        /// false: the 480x800 window is turned a quarter to be read (the reader's right is the
-        /// window's top), so X = u and Y = v, nothing rotated. true: an 800x480 window read as it
-        /// stands, so X = v and Y = 800 - u, and texts are turned back a quarter (their angle is
-        /// negated when applied, images' is not).
-        /// </summary>
-        static readonly bool m_bUpright = true;
 
         const int TYPE_BUTTON = 1;
         const int TYPE_IMAGE = 2;
@@ -239,12 +233,11 @@ namespace DataGen
 
         static byte[] genericPopup()
         {
-            // A popup with one button moves OK to (OK's X, the description's Y). Upright, X is v:
-            // OK goes below the description, centred. Turned, X is u: OK goes level with the
-            // description, so the buttons stand to its right.
-            float[] pDesc = m_bUpright ? new float[] { 400, 255, 540 } : new float[] { 310, 235, 380 };
-            float[] pOk = m_bUpright ? new float[] { 290, 140 } : new float[] { 600, 285 };
-            float[] pCancel = m_bUpright ? new float[] { 510, 140 } : new float[] { 600, 185 };
+            // A popup with one button moves OK to (OK's X, the description's Y): X is v, so OK goes
+            // below the description, centred.
+            float[] pDesc = { 400, 255, 540 };
+            float[] pOk = { 290, 140 };
+            float[] pCancel = { 510, 140 };
             return view("GenericPopup",
                 image("m_imgBlackBg", 400, 240, 800, 480, BLACK, 0.6f),
                 image("m_imgBg", 400, 240, 600, 320, PANEL, 1.0f),
@@ -378,7 +371,7 @@ namespace DataGen
         /// </summary>
         static void writeText(FileIO p, string szName, float u, float v, float w, float fScale, uint iFont, string szText)
         {
-            writeBase(p, szName, u, v, w, 0.0f, m_bUpright ? (float)(Math.PI / 2) : 0.0f, 1.0f, WHITE);
+            writeBase(p, szName, u, v, w, 0.0f, (float)(Math.PI / 2), 1.0f, WHITE);
             p.writeByte(ALIGN_CENTER);
             p.writeByte(ALIGN_TEXT_CENTER);
             p.writeInt((uint)Math.Max(szText.Length, 24));
@@ -397,8 +390,8 @@ namespace DataGen
         static void writeBase(FileIO p, string szName, float u, float v, float w, float h, float fAngle, float fAlpha, float[] pColour)
         {
             p.writeInt(elvevioHash.hashValue(szName));
-            p.writeFloat(m_bUpright ? v : u);
-            p.writeFloat(m_bUpright ? 800 - u : v);
+            p.writeFloat(v);
+            p.writeFloat(800 - u);
             p.writeFloat(w);
             p.writeFloat(h);
             p.writeFloat(fAngle);
@@ -413,7 +406,7 @@ namespace DataGen
         /// </summary>
         static float[] hudSize(float w, float h)
         {
-            return m_bUpright ? new float[] { h, w } : new float[] { w, h };
+            return new float[] { h, w };
         }
 
         #endregion
