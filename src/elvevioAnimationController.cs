@@ -141,8 +141,12 @@ namespace Escape
                 // PLAY_ONCE_GO_PREVIOUS animation ends.
                 m_iLastActiveAnimation = m_iActiveAnimation;
                 m_iActiveAnimation = iActiveAnimation;
-                setFrame(0);
-                setFrameDuration(0);
+                // -1 has no frame slot: no animation runs, so there is no frame to restart.
+                if (iActiveAnimation != -1)
+                {
+                    setFrame(0);
+                    setFrameDuration(0);
+                }
 
                 setHideAnimation(false);
                 setDoneAnimation(false);
@@ -352,8 +356,8 @@ namespace Escape
         }
 
         /// <summary>
-        /// Steps one frame backward, carrying the leftover time over; reaching frame 0 or below
-        /// ends the pass, so frame 0 itself is not held.
+        /// Steps one frame backward, carrying the leftover time over; stepping back past frame 0
+        /// ends the pass.
         /// </summary>
         public void UpdateAniReverse(ref itlAnimationControllerData activeAnimation, ref elvevioAnimationData animationData)
         {
@@ -363,7 +367,7 @@ namespace Escape
             // decrement frame
             activeAnimation.setFrame((SByte)(activeAnimation.Frame() - 1));
 
-            if (activeAnimation.Frame() <= 0)
+            if (activeAnimation.Frame() < 0)
             {
                 switch (m_iTransition[activeAnimation.m_iActiveAnimation])
                 {
@@ -375,7 +379,8 @@ namespace Escape
                         break;
 
                     case (byte)AnimationTransition.PLAY_LOOP:     // play continuous loop
-                        activeAnimation.setFrame(0);
+                        // Played backwards, the loop goes on from the last frame.
+                        activeAnimation.setFrame((SByte)(animationData.m_iNumOfFrames - 1));
                         break;
 
                     case (byte)AnimationTransition.PLAY_ONCE_GO_PREVIOUS:     // play once, transition back to previously active animation
@@ -417,9 +422,9 @@ namespace Escape
                         break;
 
                     case (byte)AnimationTransition.PLAY_ONCE_GO_PREVIOUS:     // play once, transition back to previously active animation
-                        // The frame index is left past the end here; the caller resets it to 0
+                        // The frame index stays on the last frame here; the caller resets it to 0
                         // when it sees ChangedAnimation.
-                        activeAnimation.setFrame((SByte)(activeAnimation.Frame() + 1));
+                        activeAnimation.setFrame((SByte)(activeAnimation.Frame() - 1));
                         activeAnimation.setChangedAnimation(true);
                         break;
 

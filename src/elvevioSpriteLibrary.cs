@@ -66,8 +66,9 @@ namespace Escape
         //the sprite id of the ith sprite
         public byte getSpriteId(sbyte iFrame, sbyte iSpriteNum)
         {
-            // Skips the frame's duration byte if there is one, then whole sprite records.
-            int index = (m_iStride * iFrame) +
+            // Skips the frame's duration byte if there is one, then whole sprite records. The
+            // frame is read as a byte, as the frame count is, so frames 128 to 254 are found.
+            int index = (m_iStride * (byte)iFrame) +
                         (m_flags >> 7) +
                         (iSpriteNum * (5 + ((m_flags & 0x40) >> 6)));
 
@@ -125,7 +126,7 @@ namespace Escape
         //----------------------------------------------------------------------
         public ushort getDuration(sbyte iFrame)
         {
-            int index = (m_iStride * iFrame);
+            int index = (m_iStride * (byte)iFrame);
 
             if (isDuration() != 0)
             {
@@ -201,9 +202,9 @@ namespace Escape
         public uint getTotalDuration()
         {
             uint iDuration = 0;
-            for (sbyte i = 0; i < m_iNumOfFrames; i++)
+            for (int i = 0; i < m_iNumOfFrames; i++)
             {
-                iDuration += this.getDuration(i);
+                iDuration += this.getDuration((sbyte)i);
             }
             return iDuration;
         }

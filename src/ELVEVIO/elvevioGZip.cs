@@ -190,11 +190,14 @@ namespace ELVEVIO
 
             int[] length_tree = createHuffmanTree(length_bits, MAX_CODE_LENGTHS);
 
-            byte[] litlen_bits = decodeCodeLengths(length_tree, hlit, pBuffer, ref iBufferIdx, ref iBufferByte, ref iBufferBit);
+            // The literal/length and distance code lengths are one run-length-coded sequence, so a
+            // repeat run may cross from the one into the other.
+            byte[] litlen_bits = decodeCodeLengths(length_tree, hlit + hdist, pBuffer, ref iBufferIdx, ref iBufferByte, ref iBufferBit);
             // max_code is inclusive, so the last valid index is hlit-1.
             int[] literal_tree = createHuffmanTree(litlen_bits, hlit-1);
 
-            byte[] distlen_bits = decodeCodeLengths(length_tree, hdist, pBuffer, ref iBufferIdx, ref iBufferByte, ref iBufferBit);
+            byte[] distlen_bits = new byte[hdist];
+            Array.Copy(litlen_bits, hlit, distlen_bits, 0, hdist);
             int[] distance_tree = createHuffmanTree(distlen_bits, hdist-1);
 
             inflateBlock(literal_tree, distance_tree,

@@ -75,8 +75,7 @@ namespace ELVEVIO
 
             pInputFile.m_iByteSize = 0;
 
-            // Opens the file, reads all of it into memory and leaves the file stream for its
-            // finalizer to close.
+            // Opens the file, reads all of it into memory and closes the file stream.
             elvevioFileStream pFile = elvevioFileStream.createInstance(pszFilename, elvevioFileStream.eAccessMode.MODE_READ, directory);
 
             if (pFile == null)
@@ -93,9 +92,9 @@ namespace ELVEVIO
                 return null;
             }
 
-            // A single Stream.Read call; the buffer size comes from the stream length, and any
-            // bytes not returned by that one read stay zero.
+            // The buffer size comes from the stream length.
             pFile.readBuffer(pInputFile.m_pBuffer, pInputFile.m_iByteSize);
+            pFile.close();
 
             return pInputFile;
         }
@@ -344,7 +343,13 @@ namespace ELVEVIO
                 return;
             }
 
-            m_pArchiveFile.Read(pDstBuf, 0, (int)iByteSize);
+            // Stream.Read may return fewer bytes than asked, so it is called until the buffer is
+            // full or the stream ends.
+            int iRead = 0, n;
+            while (iRead < (int)iByteSize && (n = m_pArchiveFile.Read(pDstBuf, iRead, (int)iByteSize - iRead)) > 0)
+            {
+                iRead += n;
+            }
         }
 
         // destructor
