@@ -22,8 +22,8 @@ namespace Escape
         private eAchievementState m_eAchievementState = eAchievementState.STATE_NONE;
         private List<itlTexture> m_pAchievementImages;
         /// <summary>
-        /// Guards the callback that fills the achievement list and image list, which runs off the
-        /// game loop's thread.
+        /// Guards the achievement list and the fetch state, which the callback sets off the game
+        /// loop's thread; the images and the table are only touched on the game loop.
         /// </summary>
         private object achievementsLockObject = new object();
         /// <summary>
@@ -42,8 +42,8 @@ namespace Escape
         }
 
         /// <summary>
-        /// Tracks the asynchronous fetch: set to waiting when BeginGetAchievements is issued and to
-        /// ready when the callback stores the list.
+        /// Tracks the asynchronous fetch: set to waiting when BeginGetAchievements is issued, to
+        /// ready when the callback stores the list, and back to none once its pictures are built.
         /// </summary>
         private enum eAchievementState
         {
@@ -90,6 +90,28 @@ namespace Escape
         public override void Update(float fTimeElapsed)
         {
             base.Update(fTimeElapsed);
+
+            // The list the callback stored is shown here, on the game loop. Pictures are only
+            // built while this view is on top; otherwise initImages builds them when the view is
+            // shown again.
+            lock (this.achievementsLockObject)
+            {
+                if (this.m_eAchievementState == eAchievementState.STATE_READY && ViewManager.getInstance().isCurrentView(this))
+                {
+                    this.m_eAchievementState = eAchievementState.STATE_NONE;
+                    itlTexture image = null;
+                    for (int i = 0; i < this.m_pAchievements.Count; i++)
+                    {
+                        using (Stream achivementImage = this.m_pAchievements[i].GetPicture())
+                        {
+                            image = itlTexture.createInstance(Texture2D.FromStream(MainApp.graphics.GraphicsDevice, achivementImage));
+                            this.m_pAchievementImages.Add(image);
+                        }
+                    }
+
+                    this.updateScreen();
+                }
+            }
 
             if (this.m_bShowGenericPopup)
             {
@@ -172,6 +194,8 @@ namespace Escape
             }
             else
             {
+                // Built here, so Update does not build a fetched list's pictures again.
+                this.m_eAchievementState = eAchievementState.STATE_NONE;
                 itlTexture image = null;
                 for (int i = 0; i < this.m_pAchievements.Count; i++)
                 {
@@ -262,7 +286,11 @@ namespace Escape
         // clears the achievement list
         private void clearScrollView()
         {
-            this.m_pAchievements = null;
+            lock (this.achievementsLockObject)
+            {
+                this.m_pAchievements = null;
+                this.m_eAchievementState = eAchievementState.STATE_NONE;
+            }
         }
 
         // get the achievements
@@ -302,25 +330,9 @@ namespace Escape
             {
                 lock (this.achievementsLockObject)
                 {
+                    // Update builds the pictures and reloads the table on the game loop.
                     this.m_pAchievements = gamer.EndGetAchievements(result);
                     this.m_eAchievementState = eAchievementState.STATE_READY;
-
-                    // Pictures are only built while this view is on top; otherwise initImages
-                    // builds them when the view is shown again.
-                    if (ViewManager.getInstance().isCurrentView(this))
-                    {
-                        itlTexture image = null;
-                        for (int i = 0; i < this.m_pAchievements.Count; i++)
-                        {
-                            using (Stream achivementImage = this.m_pAchievements[i].GetPicture())
-                            {
-                                image = itlTexture.createInstance(Texture2D.FromStream(MainApp.graphics.GraphicsDevice, achivementImage));
-                                this.m_pAchievementImages.Add(image);
-                            }
-                        }
-
-                        this.updateScreen();
-                    }
                 }
             }
             catch (GameUpdateRequiredException)

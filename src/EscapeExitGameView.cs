@@ -40,7 +40,7 @@ namespace Escape
             
             if (ViewManager.getInstance().getCurrentView() != le)
                 return;
-            // close() reads this flag and skips unpausing sounds and resetting input.
+            // The next close() reads this flag and skips unpausing sounds and resetting input.
             le.m_bOptionsVisited = true;
             le.ResetInput();
             EscapeGameManager.getInstance().soundMenuForward();
@@ -138,12 +138,14 @@ namespace Escape
 
         public override void close()
         {
-            // Sounds and input are left alone if options were opened from this menu.
+            // Sounds and input are left alone if options were opened from this menu since it was
+            // last closed.
             if(!m_bOptionsVisited)
             {
                 EngineManager.Instance.GetAudioManager().UnPauseSounds(); 
                 ResetInput();
             }
+            m_bOptionsVisited = false;
             // Physics input is turned back on whenever the menu closes.
             PhysicsView.getInstance().PhysInput = true;
             base.close();

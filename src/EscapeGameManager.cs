@@ -1634,7 +1634,7 @@ namespace Escape
             do
             {
                 iX = (int)EngineManager.Instance.GetRandomNumber().fastRandFloat(m_iBoardSizeMinX, m_iBoardSizeMaxX);
-                iY = (int)EngineManager.Instance.GetRandomNumber().fastRandFloat(m_iBoardSizeMinY - 1, m_iBoardSizeMaxY - 1);
+                iY = (int)EngineManager.Instance.GetRandomNumber().fastRandFloat(m_iBoardSizeMinY, m_iBoardSizeMaxY);
                 pCurrentTile = getGrid(iX, iY);
             } while (pCurrentTile.GetState() == escTile.TILE_STATE_OFF);
             pCurrentTile.SetState(escTile.TILE_STATE_ON);

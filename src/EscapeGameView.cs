@@ -350,10 +350,10 @@ namespace Escape
 
 		public void Setup()
 		{
-			// Setup runs only once the objects are loaded, but returns early while m_bLoaded is
-			// true. It has the same body as initImages, and both need the buttons filled in by
-			// LoadData.
-			if (m_bLoaded)
+			// Setup runs only once the objects are loaded, so it returns early until LoadData has
+			// set m_bLoaded. It has the same body as initImages, and both need the buttons filled
+			// in by LoadData.
+			if (!m_bLoaded)
 			{
 				return;
 			}

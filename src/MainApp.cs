@@ -223,7 +223,8 @@ public class MainApp : Microsoft.Xna.Framework.Game
 		            m_eMainAppState = eMainAppState.MAINAPP_STATE_NORMAL;
 		            m_iSplashScreenElapsedTime = 0;
 		            
-		            // Drop the splash texture and tell the HUD so it no longer draws it.
+		            // Release the splash texture and tell the HUD so it no longer draws it.
+		            m_pTELTEVELSplashScreen.Dispose();
 		            m_pTELTEVELSplashScreen = null;
 		            EscapeGameManager.getInstance().GetHudView().clearSplashImage();
 		        }
@@ -326,6 +327,7 @@ public class MainApp : Microsoft.Xna.Framework.Game
 					    	m_eMainAppState = eMainAppState.MAINAPP_STATE_NORMAL;
 					        m_iSplashScreenElapsedTime = 0;
 					        
+					        m_pTELTEVELSplashScreen.Dispose();
 					        m_pTELTEVELSplashScreen = null;
 					        EscapeGameManager.getInstance().GetHudView().clearSplashImage();
 					    	
@@ -446,8 +448,7 @@ public class MainApp : Microsoft.Xna.Framework.Game
 	    {
 		    case eMainAppState.MAINAPP_STATE_NORMAL:
 		    {
-				// If ViewManager is null but the game is in trial mode, pushView below is called
-				// on null.
+				// With no ViewManager there is no view to push the upsell onto.
 				if( ViewManager.getInstance() == null || 
 					ViewManager.getInstance().getCurrentView() == EscapeGameManager.getInstance().MainMenu )	
 				{
@@ -455,7 +456,10 @@ public class MainApp : Microsoft.Xna.Framework.Game
 					if( IsTrialMode() )
 					{
 						EscapeGameManager.getInstance().UpsellPopup.setPopupState( EscapeUpsellPopup.eUpsellState.UPSELL_STATE_EXITING );
-						ViewManager.getInstance().pushView( EscapeGameManager.getInstance().UpsellPopup, false );
+						if( ViewManager.getInstance() != null )
+						{
+							ViewManager.getInstance().pushView( EscapeGameManager.getInstance().UpsellPopup, false );
+						}
 					}
 					else
 					{
@@ -465,10 +469,9 @@ public class MainApp : Microsoft.Xna.Framework.Game
 				else
 				{
 					ViewManager.getInstance().onDeviceButtonBack();
-					// Only this path sets the flag, so the exit and upsell paths can fire again
-					// while back is held.
-					m_bBackButtonHandled = true;
 				}
+				// Every path sets the flag, so a held back fires once until it is released.
+				m_bBackButtonHandled = true;
 		        break;
 		    }
 		        

@@ -284,7 +284,10 @@ namespace Escape
 				{
 					if(EngineManager.Instance.GetGameManager().LoadStart() == true)
 					{
-						EngineManager.Instance.GetAudioManager().initFadeOutMusic();
+						if(EngineManager.Instance.GetAudioManager() != null)
+						{
+							EngineManager.Instance.GetAudioManager().initFadeOutMusic();
+						}
 						m_eGameState = eGameState.STATE_LOAD_LEVEL;
 					}
 					break;
@@ -295,7 +298,10 @@ namespace Escape
 				{
 					if(EngineManager.Instance.GetGameManager().LoadEnd() == true)
 					{
-						EngineManager.Instance.GetAudioManager().initFadeInMusic();
+						if(EngineManager.Instance.GetAudioManager() != null)
+						{
+							EngineManager.Instance.GetAudioManager().initFadeInMusic();
+						}
 						m_eGameState = eGameState.STATE_NORMAL;
 					}
 					break;

@@ -61,9 +61,7 @@ namespace Escape
                     m_vGridCenter.X = SCREEN_CENTER_X;
                     m_vGridCenter.Y = SCREEN_CENTER_Y;
 
-                    // 37.5 equals 1.5 * SCREEN_GRID_HALF_WIDTH and does not come from the medium
-                    // size constant.
-                    m_vGridHalfSize.X = 37.5f;
+                    m_vGridHalfSize.X = SCREEN_GRID_MEDIUM_SIZE * SCREEN_GRID_HALF_WIDTH;
                     m_vGridHalfSize.Y = SCREEN_GRID_MEDIUM_SIZE * SCREEN_GRID_HALF_HEIGHT;
                 break;
                 case EscapeGameManager.eGameMode.GAME_MODE_HARD:

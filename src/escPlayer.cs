@@ -708,6 +708,7 @@ namespace Escape
 				switch (this.m_eControlState)
 				{
 				case 0:
+				case 1:
 					num = 24;
 					break;
 				case 3:
@@ -723,6 +724,7 @@ namespace Escape
 				switch (this.m_eLastMove)
 				{
 				case 0:
+				case 1:
 					num = 23;
 					break;
 				case 3:
@@ -746,6 +748,7 @@ namespace Escape
 				switch (this.m_eLastMove)
 				{
 				case 0:
+				case 1:
 					num = 21;
 					break;
 				case 3:

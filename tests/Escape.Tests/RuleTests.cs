@@ -46,7 +46,7 @@ namespace Escape.Tests
                     {
                         if (!pLevel.m_bLit[iTile]) continue;
                         Assert.InRange(iTile % 12, pBoard[i, 0], pBoard[i, 1] - 1);
-                        Assert.InRange(iTile / 12, pBoard[i, 2] - 1, pBoard[i, 3] - 1);
+                        Assert.InRange(iTile / 12, pBoard[i, 2], pBoard[i, 3] - 1);
                     }
                     int iSeed = Game.getLevelSeed();
 
@@ -102,6 +102,65 @@ namespace Escape.Tests
             {
                 Guide.SimulateTrialMode = true;
             }
+        }
+
+        [Fact]
+        public void CellsOfEveryIntroModeKeepTheGridsProportions()
+        {
+            // half-cells are the mode's size times 25 x 18 (escObject.Init)
+            m_pGame.StartIntro();
+            HashSet<EscapeGameManager.eGameMode> pSeen = new HashSet<EscapeGameManager.eGameMode>();
+            for (int i = 0; i < 20 && pSeen.Count < 3; ++i)
+            {
+                Microsoft.Xna.Framework.Vector2 vHalf = Game.getPlayer().GetGridHalfSize();
+                Assert.Equal(escObject.SCREEN_GRID_HALF_WIDTH / (float)escObject.SCREEN_GRID_HALF_HEIGHT, vHalf.X / vHalf.Y, 4);
+                pSeen.Add(Game.getGameMode());
+                m_pGame.Pause();
+                m_pGame.Tap(V.VIEW_PAUSE, "m_btNext");
+                m_pGame.WaitPlay("the next level");
+            }
+            Assert.Equal(3, pSeen.Count);
+            m_pGame.QuitToMenu();
+        }
+
+        [Fact]
+        public void ALongJumpRightPlaysTheSideClipsMirrored()
+        {
+            // the player's clips (escPlayer.InitAnimState): left and right share 24 in the air
+            // and 23 on landing, facing right is the mirror
+            m_pGame.StartIntro();
+            FieldInfo pFlip = typeof(escPlayer).GetField("m_bFlipRight", BindingFlags.Instance | BindingFlags.NonPublic);
+            FieldInfo pData = typeof(escPlayer).GetField("m_pMainAnimControllerData", BindingFlags.Instance | BindingFlags.NonPublic);
+            for (int iLevel = 0; iLevel < 20; ++iLevel)
+            {
+                Board pBoard = Board.Read();
+                List<int> pMoves = pBoard.Answer();
+                List<int> pTiles = new List<int>();
+                for (int i = 0; i < 144; ++i) if (pBoard.m_bLit[i]) pTiles.Add(i);
+                pTiles.Sort((a, b) => pBoard.m_iID[b].CompareTo(pBoard.m_iID[a]));
+                int iJump = -1;
+                for (int k = 0; k < pMoves.Count && iJump < 0; ++k)
+                {
+                    if (pTiles[k + 1] % 12 - pTiles[k] % 12 > 2) iJump = k;
+                }
+                if (iJump >= 0)
+                {
+                    m_pGame.HopAll(pMoves.GetRange(0, iJump));
+                    m_pGame.Swipe(1);
+                    escPlayer pPlayer = Game.getPlayer();
+                    m_pGame.UntilOrFail(delegate { return pPlayer.GetAnimState() == escPlayer.PLAYER_ANIM_JUMP_AIR; }, "the jump in the air");
+                    Assert.Equal(24, ((itlAnimationControllerData)pData.GetValue(pPlayer)).ActiveAnimation());
+                    Assert.True((bool)pFlip.GetValue(pPlayer), "mirrored to the right");
+                    m_pGame.UntilOrFail(delegate { return pPlayer.GetAnimState() == escPlayer.PLAYER_ANIM_JUMP_END; }, "the landing");
+                    Assert.Equal(23, ((itlAnimationControllerData)pData.GetValue(pPlayer)).ActiveAnimation());
+                    m_pGame.QuitToMenu();
+                    return;
+                }
+                m_pGame.Pause();
+                m_pGame.Tap(V.VIEW_PAUSE, "m_btNext");
+                m_pGame.WaitPlay("the next level");
+            }
+            Assert.Fail("no intro level with a long jump to the right");
         }
 
         [Fact]

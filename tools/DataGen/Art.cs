@@ -56,13 +56,13 @@ namespace DataGen
         const float CONTROLLER_SCALE = 15.0f;
 
         // Player sprites per difficulty (hard, medium, easy), a little smaller than a grid cell
-        // (50x36, 75x45, 87.5x63 units), and their colours
+        // (50x36, 62.5x45, 87.5x63 units), and their colours
         static readonly int[,] g_pPlayerSize = { { 22, 16 }, { 32, 20 }, { 38, 28 } };
         const int PL_IDLE = 0, PL_IDLE_ALT = 1, PL_AIR = 2, PL_INVALID = 3, PL_DEFEAT = 4, PL_VICTORY = 5;
         static readonly uint[] g_pPlayerColour = { 0xFF8C1A, 0xFFB347, 0xFFD24D, 0xE03030, 0x808080, 0x40D060 };
 
         // Tile sprites per difficulty, nearly filling a grid cell, and their colours
-        static readonly int[,] g_pTileSize = { { 32, 22 }, { 48, 28 }, { 56, 40 } };
+        static readonly int[,] g_pTileSize = { { 32, 22 }, { 40, 28 }, { 56, 40 } };
         const int TL_LIT = 0, TL_GLOW = 1, TL_FADING = 2, TL_DARK = 3;
         static readonly uint[] g_pTileColour = { 0x3C8CD0, 0x86BCE8, 0x5A7C96, 0x24323E };
 
