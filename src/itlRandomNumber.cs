@@ -28,7 +28,7 @@ namespace Escape
         public itlRandomNumber()
         {
             // use the current time as an initial seed
-            m_iSeed = (int)DateTime.Now.Ticks;
+            setSeed((int)DateTime.Now.Ticks);
         }
 
 
@@ -49,17 +49,18 @@ namespace Escape
                 for (; kk < N - M; ++kk)
                 {
                     y = (int)(mt[kk] & UPPER_MASK | mt[kk + 1] & LOWER_MASK);
-                    // The low bit of y picks 0 or MATRIX_A from mag01, so no branch is needed.
-                    mt[kk] = mt[kk + M] ^ (y >> 1) ^ mag01[y & 0x1];
+                    // The low bit of y picks 0 or MATRIX_A from mag01, so no branch is needed. The
+                    // shifts are logical, on the bits as unsigned.
+                    mt[kk] = mt[kk + M] ^ (int)((uint)y >> 1) ^ mag01[y & 0x1];
                 }
                 for (; kk < N - 1; ++kk)
                 {
                     y = (int)(mt[kk] & UPPER_MASK | mt[kk + 1] & LOWER_MASK);
-                    mt[kk] = mt[kk + (M - N)] ^ (y >> 1) ^ mag01[y & 0x1];
+                    mt[kk] = mt[kk + (M - N)] ^ (int)((uint)y >> 1) ^ mag01[y & 0x1];
                 }
                 // take care of that last one
                 y = (int)(mt[N - 1] & UPPER_MASK | mt[0] & LOWER_MASK);
-                mt[N - 1] = mt[M - 1] ^ (y >> 1) ^ mag01[y & 0x1];
+                mt[N - 1] = mt[M - 1] ^ (int)((uint)y >> 1) ^ mag01[y & 0x1];
 
                 // Resetting to zero restarts reading from the refreshed pool.
                 mti = 0;
@@ -67,12 +68,11 @@ namespace Escape
 
             // do some weird bit-shifting and twisting
             y = mt[mti++];
-            // Shifts are arithmetic on int, so negative values drag in sign bits on the right
-            // shift.
-            y ^= y >> 11;
+            // Right shifts are logical, so negative values drag in no sign bits.
+            y ^= (int)((uint)y >> 11);
             y ^= (int)(y << 7 & unchecked((int)0x9d2c5680));
             y ^= (int)(y << 15 & unchecked((int)0xefc60000));
-            y ^= y >> 18;
+            y ^= (int)((uint)y >> 18);
 
             return (y);
         }
@@ -116,7 +116,7 @@ namespace Escape
             for (mti = 1; mti < N; mti++)
             {
                 // super cool twistery outputs a setting that should be good for pseudo-random predictable behavior
-                mt[mti] = (int)(1812433253 * (mt[mti - 1] ^ (mt[mti - 1] >> 30)) + mti);
+                mt[mti] = (int)(1812433253 * (mt[mti - 1] ^ (int)((uint)mt[mti - 1] >> 30)) + mti);
                 // Parsing "ffffffff" as int gives -1, so this mask keeps every bit.
                 mt[mti] &= int.Parse("ffffffff", System.Globalization.NumberStyles.HexNumber);
             }
@@ -127,7 +127,6 @@ namespace Escape
 
         public int getSeed()
         {
-            // The constructor only stores the time-based seed; it does not apply it to the pool.
             return m_iSeed;
         }
     }

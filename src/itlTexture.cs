@@ -18,6 +18,9 @@ namespace Escape
         // The actual texture
         public Texture2D m_texture;
 
+        // Set when the texture was handed in by the caller, who keeps it
+        private bool m_bShared;
+
         /// <summary>
         /// Create an instance of itlTexture based on a sprite data block
         /// </summary>
@@ -83,6 +86,7 @@ namespace Escape
 
             // Assign this texture
             instance.m_texture = pTex;
+            instance.m_bShared = true;
 
             return instance;
         }
@@ -126,12 +130,12 @@ namespace Escape
         }
 
         /// <summary>
-        /// The finalizer disposes the texture, so a Texture2D handed to the Texture2D overload is
-        /// disposed when this wrapper is collected, even if other code still uses it.
+        /// The finalizer disposes a texture this wrapper decoded; a Texture2D handed to the
+        /// Texture2D overload stays with its caller.
         /// </summary>
         ~itlTexture()
         {
-            if (m_texture != null)
+            if (m_texture != null && !m_bShared)
                 m_texture.Dispose();
 
             m_texture = null;

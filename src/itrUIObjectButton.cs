@@ -573,6 +573,14 @@ namespace Escape
                                     m_functionCallbackEndInside.Invoke(this);
                                 }
                             }
+                            // End-outside follows instead when the release point has left the
+                            // bounds.
+                            else if (m_functionCallbackEndOutside != null && PointInside( touchLocation.Y , touchLocation.X ) == false)
+                            {
+                                m_iX = (int)(MainApp.getInstance.getActualScreenHeight() - touchLocation.X);
+                                m_iY = (int)touchLocation.Y;
+                                m_functionCallbackEndOutside.Invoke(this);
+                            }
                         }
                     }
                     // This is checked for every released touch, including untracked ones, so the

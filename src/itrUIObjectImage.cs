@@ -499,7 +499,7 @@ namespace Escape
                         if (m_pTextureNormal == null)
                         {
                             // If I couldn't load it from archive - try from the hash table
-                            m_pTextureNormal = EngineManager.Instance.getImage(m_iSpriteSet);
+                            m_pTextureNormal = EngineManager.Instance.getImage(iSpriteSet);
                             if (m_pTextureNormal == null)
                             {
                                 // Create the texture manually
@@ -656,9 +656,8 @@ namespace Escape
         {
             if (m_bAnimated && m_pAnimationInfo != null)
             {
-                // The requested frame is ignored. The animation always goes back to frame 0 with
-                // no time held.
-                m_pAnimationInfo.m_iAnimationFrame = 0;
+                // The animation goes to the requested frame with no time held.
+                m_pAnimationInfo.m_iAnimationFrame = (byte)iFrame;
                 m_pAnimationInfo.m_iAnimationFrameDuration = 0;
             }
         }
@@ -861,9 +860,9 @@ namespace Escape
         {
             if (m_bAnimated)
             {
-                // A set or animation ID of 255 means no animation is chosen. The existing UV cache
-                // is then kept unchanged.
-                if (m_pAnimationInfo.m_iAnimationId == 255 || m_pAnimationInfo.m_iAnimationSetId == 255)
+                // No animation info, or a set or animation ID of 255, means no animation is chosen.
+                // The existing UV cache is then kept unchanged.
+                if (m_pAnimationInfo == null || m_pAnimationInfo.m_iAnimationId == 255 || m_pAnimationInfo.m_iAnimationSetId == 255)
                 {
                     return;
                 }

@@ -200,9 +200,9 @@ namespace Escape
                 return;
             }
 
-            // Needs m_pFont when m_iWidth is positive; with no font set, getTextWidth is called on
-            // null.
-            if (m_iWidth > 0 && m_iWidth < m_pFont.getTextWidth(pString))
+            // With no font set yet, the string is kept whole; reloadText finds the font and prunes
+            // what it draws.
+            if (m_iWidth > 0 && m_pFont != null && m_iWidth < m_pFont.getTextWidth(pString))
             {
                 string prunedString = m_pFont.pruneString(pString, m_iWidth, "...");
                 m_pString = prunedString;
@@ -265,10 +265,11 @@ namespace Escape
         //Sets the font index based on var index value
         public void setFont(int iFont)
         {
-            // An index outside the library is ignored and the current font stays.
+            // The index is kept for the lazy lookup in reloadText; an index outside the library
+            // leaves the current font.
+            m_iFont = iFont;
             if (iFont >= 0 && iFont < EngineManager.Instance.GetFontLibrary().Count)
             {
-                m_iFont = iFont;
                 m_pFont = (Font)EngineManager.Instance.GetFontLibrary()[m_iFont];
             }
         }

@@ -254,7 +254,7 @@ namespace Escape
                 }
 
                 //if there is no text, show the default string again
-                if (pState.m_pTextBox.m_pText.getString() == null)
+                if (String.IsNullOrEmpty(pState.m_pTextBox.m_pText.getString()))
                 {
                     pState.m_pTextBox.m_pDefaultText.setHidden(false);
                 }

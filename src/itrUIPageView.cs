@@ -254,6 +254,12 @@ namespace Escape {
 
         public void setEnable(bool enable) {
             m_bEnabled = enable;
+            // A swipe under way is dropped, since HandleInputEnd ignores its release while
+            // disabled.
+            if (!enable) {
+                m_bSwipe = false;
+                m_iActiveTouchId = -1;
+            }
         }
 
         /// <summary>

@@ -289,8 +289,7 @@ namespace Escape
         /*** INTERNAL FUNCTIONS ***/
         public void updateScreen()
         {
-            // This always touches five images, so it assumes at least five stars were created.
-            for (int i = 0; i < 5; ++i)
+            for (int i = 0; i < m_pStarImages.Count; ++i)
             {
                 if (i + 1 <= m_iRating)
                 {

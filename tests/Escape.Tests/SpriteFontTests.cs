@@ -12,7 +12,7 @@ namespace Escape.Tests
         private const string ARCHIVE = "spritefont_test";
         private const uint SPRITES = 0x1001;
         private const uint FONTS = 0x1002;
-        private static readonly elvevioSpriteLibrary s_pLibrary = build();
+        internal static readonly elvevioSpriteLibrary s_pLibrary = build();
 
         /// <summary>
         /// An archive with a gamesprite.dat (set 0: a 512x256 sheet of one 64x32 sprite at
