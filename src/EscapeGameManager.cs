@@ -1122,6 +1122,7 @@ namespace Escape
             FileIO pFile = FileIO.createInstance("dc_options.dat");
             if (pFile == null || pFile.getLength() == 0)
             {
+                FileIO.close(pFile);
                 return;
             }
 
@@ -1159,11 +1160,13 @@ namespace Escape
 
             if (pFile == null || pFile.getLength() <= 1)
             {
+                FileIO.close(pFile);
                 return;
             }
 
             if (pFile.readShort() != saveScoreVersion)
             {
+                FileIO.close(pFile);
                 return;
             }
 
@@ -1222,11 +1225,13 @@ namespace Escape
             FileIO pFile = FileIO.createInstance("escape_intro_game.dat");
             if (pFile == null || pFile.getLength() <= 1)
             {
+                FileIO.close(pFile);
                 return;
             }
 
             if (pFile.readShort() != saveIntroVersion)
             {
+                FileIO.close(pFile);
                 return;
             }
 
@@ -1270,9 +1275,9 @@ namespace Escape
                 if (pFile.readShort() == saveIntroAttemptVersion)
                 {
                     m_iLevelIntroNum = (int)pFile.readByte();
-                    FileIO.close(pFile);
                 }
             }
+            FileIO.close(pFile);
         }
 
         public bool getPaused()

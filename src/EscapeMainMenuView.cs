@@ -183,6 +183,7 @@ namespace Escape
                 // The elapsed time is cast to int, so fractions are dropped; values below 1
                 // advance nothing.
                 this.m_pAnimController[(int)eAnim.ANIM_NORM].Update(ref this.m_pAnimControllerData[(int)eAnim.ANIM_NORM], (int)fTimeElapsed, false);
+                this.m_pAnimController[(int)eAnim.ANIM_RIPPLE].Update(ref this.m_pAnimControllerData[(int)eAnim.ANIM_RIPPLE], (int)fTimeElapsed, false);
             }
             else if (this.m_eState == eMenuState.STATE_PLAY)
             {

@@ -37,16 +37,21 @@ namespace Escape
             }
 
             // The archive stream's buffer is wrapped in a MemoryStream because
-            // Texture2D.FromStream needs a Stream; both streams are closed before the null check
-            // so they are released on either outcome.
+            // Texture2D.FromStream needs a Stream; both streams are closed even when the decode
+            // throws, and before the null check, so they are released on every outcome.
             MemoryStream fStream = new MemoryStream(fSpriteData.transferBuffer());
 
             // Create our surface based on the SpriteData
-            Texture2D texture = Texture2D.FromStream(MainApp.graphics.GraphicsDevice, fStream);
-
-
-            fStream.Close();
-            fSpriteData.close();
+            Texture2D texture;
+            try
+            {
+                texture = Texture2D.FromStream(MainApp.graphics.GraphicsDevice, fStream);
+            }
+            finally
+            {
+                fStream.Close();
+                fSpriteData.close();
+            }
             if (texture == null)
             {
                 return null;
@@ -113,11 +118,17 @@ namespace Escape
             MemoryStream fStream = new MemoryStream(image);
 
             // Create our surface based on the SpriteData
-            Texture2D texture = Texture2D.FromStream(MainApp.graphics.GraphicsDevice, fStream);
-
-            image = null;
-            fStream.Close();
-            FileIO.close(fFile);
+            Texture2D texture;
+            try
+            {
+                texture = Texture2D.FromStream(MainApp.graphics.GraphicsDevice, fStream);
+            }
+            finally
+            {
+                image = null;
+                fStream.Close();
+                FileIO.close(fFile);
+            }
             if (texture == null)
             {
                 return null;
