@@ -98,17 +98,7 @@ namespace Escape
             {
                 if (this.m_eAchievementState == eAchievementState.STATE_READY && ViewManager.getInstance().isCurrentView(this))
                 {
-                    this.m_eAchievementState = eAchievementState.STATE_NONE;
-                    itlTexture image = null;
-                    for (int i = 0; i < this.m_pAchievements.Count; i++)
-                    {
-                        using (Stream achivementImage = this.m_pAchievements[i].GetPicture())
-                        {
-                            image = itlTexture.createInstance(Texture2D.FromStream(MainApp.graphics.GraphicsDevice, achivementImage));
-                            this.m_pAchievementImages.Add(image);
-                        }
-                    }
-
+                    this.buildAchievementImages();
                     this.updateScreen();
                 }
             }
@@ -195,16 +185,7 @@ namespace Escape
             else
             {
                 // Built here, so Update does not build a fetched list's pictures again.
-                this.m_eAchievementState = eAchievementState.STATE_NONE;
-                itlTexture image = null;
-                for (int i = 0; i < this.m_pAchievements.Count; i++)
-                {
-                    using (Stream achivementImage = this.m_pAchievements[i].GetPicture())
-                    {
-                        image = itlTexture.createInstance(Texture2D.FromStream(MainApp.graphics.GraphicsDevice, achivementImage));
-                        this.m_pAchievementImages.Add(image);
-                    }
-                }
+                this.buildAchievementImages();
             }
 
             // Runs even while a fetch is pending, so the table shows an empty list until the
@@ -281,6 +262,21 @@ namespace Escape
         public void updateScreen()
         {
             this.m_pTableView.reloadData();
+        }
+
+        // builds the pictures of the stored achievement list and marks the fetch as taken up
+        private void buildAchievementImages()
+        {
+            this.m_eAchievementState = eAchievementState.STATE_NONE;
+            itlTexture image = null;
+            for (int i = 0; i < this.m_pAchievements.Count; i++)
+            {
+                using (Stream achivementImage = this.m_pAchievements[i].GetPicture())
+                {
+                    image = itlTexture.createInstance(Texture2D.FromStream(MainApp.graphics.GraphicsDevice, achivementImage));
+                    this.m_pAchievementImages.Add(image);
+                }
+            }
         }
 
         // clears the achievement list
