@@ -75,8 +75,7 @@ namespace Escape {
             m_pGameManager = pGameManager;
             m_pViewManager = ViewManager.createInstance(MainApp.graphics.GraphicsDevice.Viewport.Bounds);
             m_pPhysicsView = PhysicsView.createInstance(MainApp.graphics.GraphicsDevice.Viewport.Bounds);
-            // The hex arguments are hashed asset names inside the pak file.
-            m_pSpriteSets = elvevioSpriteLibrary.createInstance(0x4CC19C58, g_szPakFile);
+            m_pSpriteSets = elvevioSpriteLibrary.createInstance(pak.PAK_gamesprite_dat, g_szPakFile);
             m_pSpriteSets.loadTexture((int)SpriteConstants.eSPRITE.SPRITESET_TITLESCREEN_PHONE);
             m_pPhysicsView.setup(m_iFrameRate);
             m_pViewManager.Setup(m_pPhysicsView);
@@ -88,7 +87,7 @@ namespace Escape {
         /// animations use m_pSpriteSets.
         /// </summary>
         public void SetupLong() {
-            elvevioInputStream pStream = elvevioInputStream.createInstance(0x122402D5, g_szPakFile);
+            elvevioInputStream pStream = elvevioInputStream.createInstance(pak.PAK_font_flb, g_szPakFile);
             if (pStream != null) {
                 // The font count is a single byte, so at most 255 fonts; fonts that fail to load
                 // are skipped, which shifts the later indices.
@@ -102,11 +101,11 @@ namespace Escape {
                 }
             }
 
-            m_pAnimationLibrary = elvevioAnimationLibrary.createInstance(0xD551D4E7, g_szPakFile, m_pSpriteSets);
+            m_pAnimationLibrary = elvevioAnimationLibrary.createInstance(pak.PAK_gameanimation_dat, g_szPakFile, m_pSpriteSets);
             m_pTextLibrary = TextLibrary.createInstance(g_szPakFile);
             // If this stream is missing, m_pUiConfigLibrary stays null and getUiConfigFilename
             // will throw.
-            pStream = elvevioInputStream.createInstance(0x15082C4D, g_szPakFile);
+            pStream = elvevioInputStream.createInstance(pak.PAK_gameui_dat, g_szPakFile);
             if (pStream != null) {
                 int count = (int)pStream.readInt();
                 m_pUiConfigLibrary = new List<uint>(count);
@@ -116,9 +115,9 @@ namespace Escape {
                 pStream = null;
             }
             m_pAudioManager =
-                itlAudioManager.createInstance(0x70ED65E7, g_szPakFile);
+                itlAudioManager.createInstance(pak.PAK_gameaudio_dat, g_szPakFile);
 
-            m_pPhysicsLibrary = itlPhysicsLibrary.createInstance(0x21E22CFA, g_szPakFile);
+            m_pPhysicsLibrary = itlPhysicsLibrary.createInstance(pak.PAK_gamephysics_dat, g_szPakFile);
 
             // The game manager's long setup runs last because it relies on every library loaded
             // above.

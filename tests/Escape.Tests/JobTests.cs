@@ -323,7 +323,7 @@ namespace Escape.Tests
             itlAudioManager.eSoundOption eOption = EngineManager.Instance.GetAudioManager().getSoundOption();
             Assert.Equal(sAfter == "Sound: On", eOption == itlAudioManager.eSoundOption.AUDIO_MUSIC_GAME);
             // a restart reads the choice back (as EngineManager.SetupLong creates the manager)
-            Assert.Equal(eOption, itlAudioManager.createInstance(0x70ED65E7, EngineManager.Instance.g_szPakFile).getSoundOption());
+            Assert.Equal(eOption, itlAudioManager.createInstance(pak.PAK_gameaudio_dat, EngineManager.Instance.g_szPakFile).getSoundOption());
             m_pGame.Tap(pOptions, "m_btSound");
             Assert.Equal(sBefore, m_pGame.Text(pOptions, "soundText"));
             Delete("dc_options.dat");
