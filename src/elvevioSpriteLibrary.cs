@@ -84,12 +84,12 @@ namespace Escape
                         (iSpriteNum * (5 + ((m_flags & 0x40) >> 6))) +
                         ANIM_DATA_X;
 
-            // Names are swapped: index holds the low byte and index - 1 the high byte. The & 0xFF
-            // stops the signed low byte from extending its sign.
-            int parseHighBytes = aFrames[index];
-            int parseLowBytes = aFrames[index - 1];
+            // index holds the low byte and index - 1 the high byte. The & 0xFF stops the signed
+            // low byte from extending its sign.
+            int parseLowBytes = aFrames[index];
+            int parseHighBytes = aFrames[index - 1];
 
-            return (short)(parseLowBytes << 8 | (parseHighBytes & 0xFF));
+            return (short)(parseHighBytes << 8 | (parseLowBytes & 0xFF));
         }
 
         //----------------------------------------------------------------------
@@ -100,10 +100,10 @@ namespace Escape
                         (iSpriteNum * (5 + ((m_flags & 0x40) >> 6))) +
                         ANIM_DATA_Y;
 
-            int parseHighBytes = aFrames[index];
-            int parseLowBytes = aFrames[index - 1];
+            int parseLowBytes = aFrames[index];
+            int parseHighBytes = aFrames[index - 1];
 
-            return (short)((parseLowBytes << 8) | (parseHighBytes & 0xFF));
+            return (short)((parseHighBytes << 8) | (parseLowBytes & 0xFF));
         }
 
         // Determine if the ith sprite for thesi frame is flipped vertically
