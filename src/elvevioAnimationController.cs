@@ -17,7 +17,7 @@ namespace Escape
         private int[] m_iFrameDuration;
 
         // This array contains the current depth for each sprite
-        private int[] m_fDepth = new int[15];
+        private int[] m_iDepth = new int[15];
 
         // Index of the current animation that is running
         public int m_iActiveAnimation;
@@ -58,7 +58,7 @@ namespace Escape
 
         public int setDepth(int index, int value)
         {
-            m_fDepth[index] = value;
+            m_iDepth[index] = value;
             return value;
         }
 
@@ -108,7 +108,7 @@ namespace Escape
 
         public int Depth(int index)
         {
-            return m_fDepth[index];
+            return m_iDepth[index];
         }
 
         public SByte Frame(uint index)
@@ -189,7 +189,7 @@ namespace Escape
             // 10.7 gives 10, 11, ..., 24.
             for (int i = 0; i < 15; i++)
             {
-                m_fDepth[i] = (int)fDepth;
+                m_iDepth[i] = (int)fDepth;
                 fDepth++;
             }
         }
@@ -313,30 +313,30 @@ namespace Escape
             {
                 // Point coordinates are in tenths of a rendering unit; Y is negated so that
                 // positive data Y ends up pointing down in rendering space.
-                Vector2 m_refPoint = new Vector2((float)activeanimation_set.getPointX(activeAnimation.Frame(), (SByte)index),
+                Vector2 refPoint = new Vector2((float)activeanimation_set.getPointX(activeAnimation.Frame(), (SByte)index),
                                         (float)activeanimation_set.getPointY(activeAnimation.Frame(), (SByte)index));
                 // world coordinates don't map real well to rendering coordinates
                 // ( 1 smallest pixel unit is 0.1f in rendering coordinates ), so adjust here
-                m_refPoint.X /= 10.0f;
-                m_refPoint.Y = -m_refPoint.Y / 10.0f;
+                refPoint.X /= 10.0f;
+                refPoint.Y = -refPoint.Y / 10.0f;
 
                 // Facing right mirrors X; the global X offset is then applied with a sign that
                 // depends on the facing, and scaling comes last so offsets are scaled too.
                 if (bTravelLeft == false)
-                m_refPoint.X = -m_refPoint.X;
+                refPoint.X = -refPoint.X;
 
                 /* adjust for each character object*/
                 if (bTravelLeft)
-                m_refPoint.X -= m_fXOffset;
+                refPoint.X -= m_fXOffset;
                 else
-                    m_refPoint.X += m_fXOffset;
+                    refPoint.X += m_fXOffset;
 
-                m_refPoint.Y += m_fYOffset;
+                refPoint.Y += m_fYOffset;
 
                 // adjust all sprite in this elvevioAnimationDataController by global scale parameter that was set at initialization
-                m_refPoint.X *= m_fScale;
-                m_refPoint.Y *= m_fScale;
-                return m_refPoint;
+                refPoint.X *= m_fScale;
+                refPoint.Y *= m_fScale;
+                return refPoint;
             }
 
             // Indices past the frame's point count give the origin instead of failing.

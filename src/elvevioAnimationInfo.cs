@@ -57,9 +57,9 @@ namespace Escape
         /// Starts on frame 0 with that frame's duration and adds up every frame's duration into
         /// m_iTotalperiod.
         /// </summary>
-        public static elvevioAnimationInfo createInstance(bool bPlay, ePlayType m_playType, byte iAnimationSetId, byte iAnimationId, elvevioAnimationLibrary AnimationLibrary)
+        public static elvevioAnimationInfo createInstance(bool bPlay, ePlayType playType, byte iAnimationSetId, byte iAnimationId, elvevioAnimationLibrary AnimationLibrary)
         {
-            elvevioAnimationInfo pAnimInfo = new elvevioAnimationInfo(bPlay, m_playType, iAnimationSetId, iAnimationId);
+            elvevioAnimationInfo pAnimInfo = new elvevioAnimationInfo(bPlay, playType, iAnimationSetId, iAnimationId);
             pAnimInfo.m_pAnimationLibrary = AnimationLibrary;
             pAnimInfo.m_iAnimationFrameDuration = AnimationLibrary.getFrameDuration(iAnimationSetId, iAnimationId, 0);
 

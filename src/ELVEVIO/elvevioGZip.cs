@@ -129,8 +129,8 @@ namespace ELVEVIO
             Array.Copy(pBuffer, iBufferIdx, pUncompressed, iUncompressedIdx, len);
             // The raw bytes are copied straight from the byte position. This relies on iBufferIdx
             // already pointing past the header bytes.
-            iBufferIdx +=(int) len;
-            iUncompressedIdx += (int) len;
+            iBufferIdx += len;
+            iUncompressedIdx += len;
         }
 
 
@@ -269,7 +269,7 @@ namespace ELVEVIO
             }
             // Because + binds tighter than &, this computes (iBufferBit + n) mod 8.
             iBufferBit = iBufferBit + n & 7;
-            return (int) (i & ((1 << n) - 1));
+            return i & ((1 << n) - 1);
         }
         /// <summary>
         /// Walks the tree one bit at a time. Internal nodes are non-negative, and a leaf has the
@@ -290,7 +290,7 @@ namespace ELVEVIO
 
                 iBufferBit = iBufferBit + 1 & 7;
             }
-            return (int) (i & 65535);
+            return i & 65535;
         }
 
         private static int[] createHuffmanTree(byte[] bits, int max_code)
