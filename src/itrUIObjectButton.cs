@@ -177,7 +177,7 @@ namespace Escape
             if (m_pTextureNormal != null && !m_bHidden)
             {
                 // second, handle image button
-                float oldAlpha = m_fAlpha;
+                float renderAlpha = m_fAlpha;
                 // The alpha used here follows a priority order: highlight, then enabled, then
                 // disabled and already faint (at most 0.5, which is kept as is), then disabled,
                 // which is halved. For example, a disabled button at alpha 0.8 draws at 0.4. The
@@ -185,24 +185,24 @@ namespace Escape
                 // rather than m_bHighlight.
                 if (m_bHighlight == true)
                 {
-                    oldAlpha = m_fPressDownAlpha;
+                    renderAlpha = m_fPressDownAlpha;
                 } else if (m_bEnabled == true)
                 {
-                    oldAlpha = m_fAlpha;
+                    renderAlpha = m_fAlpha;
                 } else if (m_bEnabled == false && m_fAlpha <= 0.5f)
                 {
-                    oldAlpha = m_fAlpha;
+                    renderAlpha = m_fAlpha;
                 } else
                 {
-                    oldAlpha = m_fAlpha / 2;
+                    renderAlpha = m_fAlpha / 2;
                 }
                 // setAlpha changes m_fAlpha itself, so the stored value is kept here and put back
                 // after the draw. Otherwise the per-pass alpha would leak into later frames.
-                float updatedAlpha = m_fAlpha;
-                if (oldAlpha != m_fAlpha)
+                float originalAlpha = m_fAlpha;
+                if (renderAlpha != m_fAlpha)
                 {
                     // Update the alpha for this render pass
-                    setAlpha(oldAlpha);
+                    setAlpha(renderAlpha);
                 }
 
                 {
@@ -239,10 +239,10 @@ namespace Escape
                             }
 
 
-                            if (oldAlpha != updatedAlpha)
+                            if (renderAlpha != originalAlpha)
                             {
                                 // Restore the alpha to the old value
-                                setAlpha(updatedAlpha);
+                                setAlpha(originalAlpha);
                             }
 
                             // Restore the color on the original render
@@ -275,10 +275,10 @@ namespace Escape
                             }
 
 
-                            if (oldAlpha != updatedAlpha)
+                            if (renderAlpha != originalAlpha)
                             {
                                 // Restore the alpha to the old value
-                                setAlpha(updatedAlpha);
+                                setAlpha(originalAlpha);
                             }
 
                             // Restore the color on the original render
@@ -307,10 +307,10 @@ namespace Escape
                         }
 
 
-                        if (oldAlpha != updatedAlpha)
+                        if (renderAlpha != originalAlpha)
                         {
                             // Restore the alpha to the old value
-                            setAlpha(updatedAlpha);
+                            setAlpha(originalAlpha);
                         }
                     }
                 }
@@ -318,32 +318,32 @@ namespace Escape
             }
             else if (!m_bHidden)
             {
-                float oldAlpha = m_fAlpha;
+                float renderAlpha = m_fAlpha;
 
                 if(m_vPressDownIds.Count > 0)
                 {
-                    oldAlpha = m_fPressDownAlpha;
+                    renderAlpha = m_fPressDownAlpha;
                 }
                 else if (m_bEnabled == true)
                 {
-                    oldAlpha = m_fAlpha;
+                    renderAlpha = m_fAlpha;
                 }
                 else if (m_bEnabled == false && m_fAlpha > 0.5f)
                 {
-                    oldAlpha = m_fAlpha;
+                    renderAlpha = m_fAlpha;
                 }
                 else
                 {
-                    oldAlpha = m_fAlpha / 2;
+                    renderAlpha = m_fAlpha / 2;
                 }
 
                 
                
-                float updatedAlpha = m_fAlpha;
-                if (oldAlpha != m_fAlpha)
+                float originalAlpha = m_fAlpha;
+                if (renderAlpha != m_fAlpha)
                 {
                     // Update the alpha for this render pass
-                    setAlpha(oldAlpha);
+                    setAlpha(renderAlpha);
                 }
 
                 // store the original color
@@ -366,10 +366,10 @@ namespace Escape
                     }
                     pEffect.TextureEnabled = true;
                 }
-                if (oldAlpha != updatedAlpha)
+                if (renderAlpha != originalAlpha)
                 {
                     // Restore the alpha to the old value
-                    setAlpha(updatedAlpha);
+                    setAlpha(originalAlpha);
                 }
                 // restore color
                 if(m_vPressDownIds.Count > 0)
@@ -541,8 +541,8 @@ namespace Escape
                 {
                     Vector2 touchLocation = it.Position;
                     int foundIndex = -1;
-                    int m_vPressDownIdsCount = m_vPressDownIds.Count;
-                    for (int j = 0; j < m_vPressDownIdsCount; ++j)
+                    int pressDownCount = m_vPressDownIds.Count;
+                    for (int j = 0; j < pressDownCount; ++j)
                     {
                         if (it.Id == m_vPressDownIds[j].Id)
                         {
@@ -1065,7 +1065,7 @@ namespace Escape
                     {
                         return;
                     }
-                    Vector2[] test = null;
+                    Vector2[] pFrameUV = null;
                     // Every frame's coords are cached by sprite id so Render can look them up
                     // without recomputing. Frames that share a sprite id are stored once.
                     ClearAnimationSpriteCoords(EventType.PRESS_DOWN);
@@ -1076,7 +1076,7 @@ namespace Escape
                             m_pPressDownAnimationInfo.m_iAnimationFrame = i;
                         }
 
-                        test = null;
+                        pFrameUV = null;
                         {
                             // Check to see if the sprite data already exists
                             if (m_pPressDownAnimCoordsDictionary.ContainsKey(m_pPressDownAnimationInfo.getSpriteId()) == false)
@@ -1085,12 +1085,12 @@ namespace Escape
                                 // result is copied out as the cached coords for that sprite.
                                 setupPrecision(m_u1, m_u2, m_v1, m_v2, m_pPressDownAnimationInfo.iSpriteSetId,
                                     m_pPressDownAnimationInfo.getSpriteId(), EventType.PRESS_DOWN);
-                                test = new Vector2[6];
+                                pFrameUV = new Vector2[6];
                                 for (int a = 0; a < 6; a++)
                                 {
-                                    test[a] = new Vector2(m_pPressDownRenderVertexData[a].TextureCoordinate.X, m_pPressDownRenderVertexData[a].TextureCoordinate.Y);
+                                    pFrameUV[a] = new Vector2(m_pPressDownRenderVertexData[a].TextureCoordinate.X, m_pPressDownRenderVertexData[a].TextureCoordinate.Y);
                                 }
-                                m_pPressDownAnimCoordsDictionary.Add(m_pPressDownAnimationInfo.getSpriteId(), test);
+                                m_pPressDownAnimCoordsDictionary.Add(m_pPressDownAnimationInfo.getSpriteId(), pFrameUV);
                             }
                         }
                     }
