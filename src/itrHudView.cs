@@ -263,7 +263,7 @@ namespace Escape
         /// </summary>
         public override void LoadData(FileIO pFile, itrHudView pParent)
         {
-            m_iName = (uint)pFile.readInt();
+            m_iName = pFile.readInt();
 
             // The byte is read only to keep the file position in step. Its value is not used.
             pFile.readByte();
@@ -272,7 +272,7 @@ namespace Escape
 
             for (int i = 0; i < nCount; ++i)
             {
-                eUIObjectType uiType = (eUIObjectType)(int)pFile.readInt();
+                eUIObjectType uiType = (eUIObjectType)pFile.readInt();
 
                 // Only text, image and button entries are created. For any other type, nothing
                 // past the type int is read.

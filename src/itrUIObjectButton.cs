@@ -59,10 +59,10 @@ namespace Escape
         protected float m_fMinY;
         protected float m_fMaxY;
 
-        protected VertexPositionColorTexture[] m_pPressDownRenderVertexData = new VertexPositionColorTexture[6];
+        protected VertexPositionColorTexture[] m_pPressDownRenderVertexData = new VertexPositionColorTexture[itrUIObjectImage.UI_IMAGE_VERTEX_COUNT];
         private Vector2 m_vTouchSize;
         private Vector2 m_vTouchOffset;
-        protected Vector2[] m_worldTouchVertices = new Vector2[6];
+        protected Vector2[] m_worldTouchVertices = new Vector2[itrUIObjectImage.UI_IMAGE_VERTEX_COUNT];
 
         private int m_iTag;
         private int m_iX;
@@ -114,7 +114,7 @@ namespace Escape
             // The touch size and offset must be set before RebuildVerts, because it builds the
             // touch bounds from them.
             pInstance.RebuildVerts();
-            pInstance.m_pTitleText = itrUIObjectText.createInstance(25, pParent);
+            pInstance.m_pTitleText = itrUIObjectText.createInstance(itrUIObjectImage.TEXT_DEFAULT_MAX_CHARS, pParent);
             pInstance.m_pTitleText.setCenter(pInstance.m_vCenter.X, pInstance.m_vCenter.Y);
             pInstance.m_pTitleText.setAlignment(Font.Alignment.ALIGN_CENTER);
             pInstance.m_pTitleText.setTextAlignment(Font.TextAlignment.ALIGN_TEXT_CENTER);
@@ -125,7 +125,7 @@ namespace Escape
 
             // Both buffers are six vertices: two triangles for one quad. The press-down buffer
             // starts with the same colour so the two images match until a press-down tint is set.
-            for (int a = 0; a < 6; a++)
+            for (int a = 0; a < itrUIObjectImage.UI_IMAGE_VERTEX_COUNT; a++)
             {
                 // setup default color for the button
                 pInstance.m_renderVertexData[a].Color = new Color(pInstance.m_fRed, pInstance.m_fGreen, pInstance.m_fBlue, pInstance.m_fAlpha);
@@ -151,7 +151,7 @@ namespace Escape
             pInstance.m_pAnimCoordsDictionary = new Dictionary<byte, Vector2[]>();
             pInstance.m_pPressDownAnimCoordsDictionary = new Dictionary<byte, Vector2[]>();
 
-            for (int a = 0; a < 6; a++)
+            for (int a = 0; a < itrUIObjectImage.UI_IMAGE_VERTEX_COUNT; a++)
             {
                 // setup default color for the button
                 pInstance.m_renderVertexData[a].Color = new Color(pInstance.m_fRed, pInstance.m_fGreen, pInstance.m_fBlue, pInstance.m_fAlpha);
@@ -224,7 +224,7 @@ namespace Escape
                             // Set Animation Frame
                             if (m_bPressDownAnimated)
                             {
-                                for (int a = 0; a < 6; a++)
+                                for (int a = 0; a < itrUIObjectImage.UI_IMAGE_VERTEX_COUNT; a++)
                                 {
                                     // This assumes the coords for the current press-down sprite id
                                     // were built by setupTextureCoords. There is no ContainsKey
@@ -262,7 +262,7 @@ namespace Escape
                             // Set Animation Frame
                             if (m_bAnimated && m_pAnimCoordsDictionary.ContainsKey(m_pAnimationInfo.iSpriteId))
                             {
-                                for (int a = 0; a < 6; a++)
+                                for (int a = 0; a < itrUIObjectImage.UI_IMAGE_VERTEX_COUNT; a++)
                                 {
                                     m_renderVertexData[a].TextureCoordinate.X = m_pAnimCoordsDictionary[m_pAnimationInfo.iSpriteId][a].X;
                                     m_renderVertexData[a].TextureCoordinate.Y = m_pAnimCoordsDictionary[m_pAnimationInfo.iSpriteId][a].Y;
@@ -293,7 +293,7 @@ namespace Escape
                         // Set Animation Frame
                         if (m_bAnimated && m_pAnimCoordsDictionary.ContainsKey(m_pAnimationInfo.iSpriteId))
                         {
-                            for (int a = 0; a < 6; a++)
+                            for (int a = 0; a < itrUIObjectImage.UI_IMAGE_VERTEX_COUNT; a++)
                             {
                                 m_renderVertexData[a].TextureCoordinate.X = m_pAnimCoordsDictionary[m_pAnimationInfo.iSpriteId][a].X;
                                 m_renderVertexData[a].TextureCoordinate.Y = m_pAnimCoordsDictionary[m_pAnimationInfo.iSpriteId][a].Y;
@@ -864,7 +864,7 @@ namespace Escape
             base.setColor( red, green, blue );
 
             // Update the color of the pressdown
-            for (int a = 0; a < 6; a++)
+            for (int a = 0; a < itrUIObjectImage.UI_IMAGE_VERTEX_COUNT; a++)
             {
                 // The press-down colour is premultiplied by alpha. For example, red 1.0 at alpha
                 // 0.5 gives R = 127. This keeps it consistent with the blend the normal buffer is
@@ -879,7 +879,7 @@ namespace Escape
             base.setAlpha( alpha );
 
             // Update the color of the pressdown
-            for (int a = 0; a < 6; a++)
+            for (int a = 0; a < itrUIObjectImage.UI_IMAGE_VERTEX_COUNT; a++)
             {
                 // Alpha is written first, then setColor is called again, because the premultiplied
                 // RGB depends on the new alpha.
@@ -1051,7 +1051,6 @@ namespace Escape
         }
         protected void setupTextureCoords(EventType pEvent)
         {
-            elvevioSpriteLibrary pSprites = EngineManager.Instance.GetSpriteLibrary();
             if (pEvent == EventType.NORMAL)
             {
                 setupTextureCoords();
@@ -1085,8 +1084,8 @@ namespace Escape
                                 // result is copied out as the cached coords for that sprite.
                                 setupPrecision(m_u1, m_u2, m_v1, m_v2, m_pPressDownAnimationInfo.iSpriteSetId,
                                     m_pPressDownAnimationInfo.getSpriteId(), EventType.PRESS_DOWN);
-                                pFrameUV = new Vector2[6];
-                                for (int a = 0; a < 6; a++)
+                                pFrameUV = new Vector2[itrUIObjectImage.UI_IMAGE_VERTEX_COUNT];
+                                for (int a = 0; a < itrUIObjectImage.UI_IMAGE_VERTEX_COUNT; a++)
                                 {
                                     pFrameUV[a] = new Vector2(m_pPressDownRenderVertexData[a].TextureCoordinate.X, m_pPressDownRenderVertexData[a].TextureCoordinate.Y);
                                 }
@@ -1195,7 +1194,7 @@ namespace Escape
 
             
             // Copy the vertex data to the pressdown data
-            for (int i = 0; i < 6; ++i)
+            for (int i = 0; i < itrUIObjectImage.UI_IMAGE_VERTEX_COUNT; ++i)
             {
                 // The press-down buffer copies only positions. Its colours and texture coords are
                 // kept.
@@ -1208,7 +1207,7 @@ namespace Escape
             physMat22 rotation = new physMat22(fRadAngle);
             physXForm transform = new physXForm(Vector2.Zero, ref rotation);
             Vector2 v = new Vector2(0, 0);
-            for (int i = 0; i < 6; ++i)
+            for (int i = 0; i < itrUIObjectImage.UI_IMAGE_VERTEX_COUNT; ++i)
             {
                 v = vPosition + MathUtils.physMul(ref transform, new Vector2(m_localVertices[i].X, m_localVertices[i].Y));
                 m_worldTouchVertices[i] = v;
@@ -1223,7 +1222,7 @@ namespace Escape
         public override void setOffset(Vector2 vOffset)
         {
             m_vOffset = vOffset;
-            for (int a = 0; a < 6; ++a)
+            for (int a = 0; a < itrUIObjectImage.UI_IMAGE_VERTEX_COUNT; ++a)
             {
                 m_renderVertexData[a].Position = new Vector3(m_worldVertices[a].X + m_vOffset.X, m_worldVertices[a].Y + m_vOffset.Y, 0.0f);
                 // Both buffers are offset from the same drawn vertices, so the pressed image lines
@@ -1242,7 +1241,7 @@ namespace Escape
             m_fMaxX = vector.X;
             m_fMinY = vector.Y;
             m_fMaxY = vector.Y;
-            for (int i = 1; i < 6; ++i)
+            for (int i = 1; i < itrUIObjectImage.UI_IMAGE_VERTEX_COUNT; ++i)
             {
                 vector = m_worldTouchVertices[i] + m_vOffset;
                 if (vector.X < m_fMinX)

@@ -495,7 +495,7 @@ namespace Escape
                         && (sbyte)iSpriteId != -1)
                     {
                         // Get the texture from the Sprite Library
-                        m_pTextureNormal = EngineManager.Instance.GetSpriteLibrary().getTexture((int)iSpriteSet);
+                        m_pTextureNormal = EngineManager.Instance.GetSpriteLibrary().getTexture(iSpriteSet);
                         if (m_pTextureNormal == null)
                         {
                             // If I couldn't load it from archive - try from the hash table
@@ -766,7 +766,7 @@ namespace Escape
                         bCompressed = EngineManager.Instance.GetSpriteLibrary().getCompressed(m_iSpriteSet);
 
                         // Get the texture from the Sprite Library
-                        m_pTextureNormal = EngineManager.Instance.GetSpriteLibrary().getTexture((int)m_iSpriteSet);
+                        m_pTextureNormal = EngineManager.Instance.GetSpriteLibrary().getTexture(m_iSpriteSet);
                         if (m_pTextureNormal == null)
                         {
                             // If I couldn't load it from archive - try from the hash table

@@ -270,7 +270,7 @@ namespace Escape
             m_iFont = iFont;
             if (iFont >= 0 && iFont < EngineManager.Instance.GetFontLibrary().Count)
             {
-                m_pFont = (Font)EngineManager.Instance.GetFontLibrary()[m_iFont];
+                m_pFont = EngineManager.Instance.GetFontLibrary()[m_iFont];
             }
         }
 
