@@ -83,7 +83,7 @@ namespace Escape
             pView.setFunction(new FUNC_PTR(okPressed), ELVEVIO.elvevioHash.hashValue("okPressed"));
             pView.setFunction(new FUNC_PTR(cancelPressed), ELVEVIO.elvevioHash.hashValue("cancelPressed"));
 
-            EscapeGameManager.getInstance().LoadHudView(pView, EngineManager.Instance.getUiConfigFilename(7));
+            EscapeGameManager.getInstance().LoadHudView(pView, EngineManager.Instance.getUiConfigFilename(UIConstants.UICONFIG_GENERICPOPUP));
 
 
             // The popup starts as POPUP_NONE, which shows no buttons, so setPopupType must be
@@ -195,7 +195,7 @@ namespace Escape
 
             // The background is looked up by name again because only its size was kept at load
             // time.
-            itrUIObjectImage pBg = (itrUIObjectImage)getImageByName(ELVEVIO.elvevioHash.hashValue("m_imgBg"));
+            itrUIObjectImage pBg = getImageByName(ELVEVIO.elvevioHash.hashValue("m_imgBg"));
 
             if (pBg != null)
                 pBg.setFrame(m_vBgSize.X, m_vBgSize.Y);

@@ -62,15 +62,15 @@ namespace Escape
             // The archive entry is read whole into memory and then parsed through an in-memory
             // FileIO.
             ELVEVIO.elvevioInputStream pIS =  ELVEVIO.elvevioInputStream.createInstance(iFileHash, pszArchiveFilename);
-            UInt32 pSize = (UInt32)pIS.size();
+            UInt32 iSize = (UInt32)pIS.size();
             byte[] pBuffer = pIS.transferBuffer();
 
-            FileIO pFile = FileIO.createInstance(pSize, pBuffer);
+            FileIO pFile = FileIO.createInstance(iSize, pBuffer);
 
             pLib.m_iLevelCount = (short)pFile.readShort();
             ushort iNumAnimElements = pFile.readShort();
 
-            pLib.m_pListofAnimationControllers = new List<itlAnimationController>((int)iNumAnimElements);
+            pLib.m_pListofAnimationControllers = new List<itlAnimationController>(iNumAnimElements);
             for (ushort i = 0; i < iNumAnimElements; ++i)
             {
                 pLib.m_pListofAnimationControllers.Add(itlAnimationController.createInstance(pFile));

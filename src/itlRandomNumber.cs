@@ -19,8 +19,8 @@ namespace Escape
 
         private int y;
         private int mti;
-        private int[] mag01 = new[] { 0x0, unchecked((int)0x9908b0df) };
-        private int[] mt = new int[624];
+        private int[] mag01 = new[] { 0x0, MATRIX_A };
+        private int[] mt = new int[N];
         private int m_iSeed;
 
 
@@ -48,18 +48,18 @@ namespace Escape
                 // start of the pool.
                 for (; kk < N - M; ++kk)
                 {
-                    y = (int)(mt[kk] & UPPER_MASK | mt[kk + 1] & LOWER_MASK);
+                    y = mt[kk] & UPPER_MASK | mt[kk + 1] & LOWER_MASK;
                     // The low bit of y picks 0 or MATRIX_A from mag01, so no branch is needed. The
                     // shifts are logical, on the bits as unsigned.
                     mt[kk] = mt[kk + M] ^ (int)((uint)y >> 1) ^ mag01[y & 0x1];
                 }
                 for (; kk < N - 1; ++kk)
                 {
-                    y = (int)(mt[kk] & UPPER_MASK | mt[kk + 1] & LOWER_MASK);
+                    y = mt[kk] & UPPER_MASK | mt[kk + 1] & LOWER_MASK;
                     mt[kk] = mt[kk + (M - N)] ^ (int)((uint)y >> 1) ^ mag01[y & 0x1];
                 }
                 // take care of that last one
-                y = (int)(mt[N - 1] & UPPER_MASK | mt[0] & LOWER_MASK);
+                y = mt[N - 1] & UPPER_MASK | mt[0] & LOWER_MASK;
                 mt[N - 1] = mt[M - 1] ^ (int)((uint)y >> 1) ^ mag01[y & 0x1];
 
                 // Resetting to zero restarts reading from the refreshed pool.
@@ -70,8 +70,8 @@ namespace Escape
             y = mt[mti++];
             // Right shifts are logical, so negative values drag in no sign bits.
             y ^= (int)((uint)y >> 11);
-            y ^= (int)(y << 7 & unchecked((int)0x9d2c5680));
-            y ^= (int)(y << 15 & unchecked((int)0xefc60000));
+            y ^= y << 7 & unchecked((int)0x9d2c5680);
+            y ^= y << 15 & unchecked((int)0xefc60000);
             y ^= (int)((uint)y >> 18);
 
             return (y);
@@ -116,7 +116,7 @@ namespace Escape
             for (mti = 1; mti < N; mti++)
             {
                 // super cool twistery outputs a setting that should be good for pseudo-random predictable behavior
-                mt[mti] = (int)(1812433253 * (mt[mti - 1] ^ (int)((uint)mt[mti - 1] >> 30)) + mti);
+                mt[mti] = 1812433253 * (mt[mti - 1] ^ (int)((uint)mt[mti - 1] >> 30)) + mti;
                 // Parsing "ffffffff" as int gives -1, so this mask keeps every bit.
                 mt[mti] &= int.Parse("ffffffff", System.Globalization.NumberStyles.HexNumber);
             }

@@ -55,13 +55,13 @@ namespace Escape
 
 		public new static itrUIObjectTableViewCell createInstance(itrUIObjectTableView pParent, uint iCellIdentifier)
 		{
-			itrUIObjectTableViewCell pImageData = new itrUIObjectTableViewCell(pParent, iCellIdentifier);
-			if(pImageData == null)
+			itrUIObjectTableViewCell pCell = new itrUIObjectTableViewCell(pParent, iCellIdentifier);
+			if(pCell == null)
 			{
 				return null;
 			}
 
-			return pImageData;
+			return pCell;
 		}
 		// set the position in screen space coords
 		public override void setFrame(float x, float y)

@@ -22,7 +22,7 @@ namespace Escape {
         private int m_iIndexAt;
         private float m_fOffset;
         private bool m_bSwipe;
-        private float m_iSwipeTime;
+        private float m_fSwipeTime;
         private float m_fOffsetPan;
         private float m_fOffsetSpeed;
         private bool m_bPanSwipe;
@@ -108,10 +108,10 @@ namespace Escape {
         public override void Update(float fTimeElapsed) {
             // Swipe time grows by the physics step and is clamped to PAGEVIEW_SWIPEMAX while a
             // finger is down.
-            if (m_bSwipe && m_iSwipeTime < PAGEVIEW_SWIPEMAX) {
-                m_iSwipeTime += PhysicsView.getInstance().getTimeStepMS();
-                if (m_iSwipeTime > PAGEVIEW_SWIPEMAX) {
-                    m_iSwipeTime = PAGEVIEW_SWIPEMAX;
+            if (m_bSwipe && m_fSwipeTime < PAGEVIEW_SWIPEMAX) {
+                m_fSwipeTime += PhysicsView.getInstance().getTimeStepMS();
+                if (m_fSwipeTime > PAGEVIEW_SWIPEMAX) {
+                    m_fSwipeTime = PAGEVIEW_SWIPEMAX;
                 }
             }
             if (m_bPanSwipe) {
@@ -183,7 +183,7 @@ namespace Escape {
                 m_vTouchDown = new Vector2(MainApp.getInstance.getActualScreenWidth() - position.Y, position.X);
 
                 if (PointInside(m_vTouchDown.X, m_vTouchDown.Y)) {
-                    m_iSwipeTime = 0;
+                    m_fSwipeTime = 0;
                     m_bSwipe = true;
                     m_iActiveTouchId = touch.Id;
                     bValid = true;
@@ -267,15 +267,15 @@ namespace Escape {
         /// </summary>
         public void TouchUp() {
             Vector2 vDirection;
-            float iDistance;
+            float fDistance;
             vDirection = (m_vTouchUp - m_vTouchDown);
-            // The direction is normalized, so iDistance is 1 for any nonzero drag, and the speed
+            // The direction is normalized, so fDistance is 1 for any nonzero drag, and the speed
             // depends on hold time alone: 300 ms gives 0.5, which is clamped up to 7. A
             // zero-length drag gives NaN, so neither branch below runs.
             vDirection.Normalize();
-            iDistance = vDirection.Length();
+            fDistance = vDirection.Length();
             int iOldIndex = m_iIndexAt;
-            m_fOffsetSpeed = iDistance * (m_iSwipeTime / 600.0f);
+            m_fOffsetSpeed = fDistance * (m_fSwipeTime / 600.0f);
             if (m_fOffsetSpeed < 7.0f) {
                 m_fOffsetSpeed = 7.0f;
             } else if (m_fOffsetSpeed > 14) {
@@ -324,7 +324,7 @@ namespace Escape {
             m_bSwipe = false;
             m_bPanning = false;
             m_iActiveTouchId = -1;
-            m_iSwipeTime = 0;
+            m_fSwipeTime = 0;
         }
 
         public bool PointInside(float x1, float y1) {
