@@ -112,9 +112,9 @@ namespace Escape
 
 		public byte[] m_iMovesList;
 
-		private Vector2[] m_vCircle = new Vector2[17];
+		private Vector2[] m_vCircle = new Vector2[SEGMENTS_SHADOW];
 
-		private VertexPositionColor[] m_vCircleRender = new VertexPositionColor[51];
+		private VertexPositionColor[] m_vCircleRender = new VertexPositionColor[SEGMENTS_SHADOW_VERTS];
 
 		public byte m_eControlState;
 
@@ -166,28 +166,28 @@ namespace Escape
 
 		public static escPlayer createInstance()
 		{
-			escPlayer escPlayer = new escPlayer();
-			if (escPlayer == null)
+			escPlayer pInstance = new escPlayer();
+			if (pInstance == null)
 			{
 				return null;
 			}
-			escPlayer.m_vPos = Vector2.Zero;
-			escPlayer.m_vOffset = new Vector2(0f, 0f);
-			float num = 0f;
+			pInstance.m_vPos = Vector2.Zero;
+			pInstance.m_vOffset = new Vector2(PLAYER_OFFSET_X, PLAYER_OFFSET_Y);
+			float fAngle = 0f;
 			// 16 points 22.5 degrees apart; entry 16 repeats entry 0 so the last slice can index i
 			// + 1 without wrapping.
-			for (int i = 0; i < 16; i++)
+			for (int i = 0; i < SEGMENTS_SHADOW - 1; i++)
 			{
-				Vector2 vector2 = new Vector2((float)Math.Cos((double)num), (float)Math.Sin((double)num) * 0.8f);
-				escPlayer.m_vCircle[i] = vector2;
-				num += 0.3926991f;
+				Vector2 vPoint = new Vector2((float)Math.Cos(fAngle), (float)Math.Sin(fAngle) * 0.8f);
+				pInstance.m_vCircle[i] = vPoint;
+				fAngle += 0.3926991f;
 			}
-			escPlayer.m_vCircle[16] = escPlayer.m_vCircle[0];
-			for (int j = 0; j < 51; j++)
+			pInstance.m_vCircle[SEGMENTS_SHADOW - 1] = pInstance.m_vCircle[0];
+			for (int j = 0; j < SEGMENTS_SHADOW_VERTS; j++)
 			{
-				escPlayer.m_vCircleRender[j] = default(VertexPositionColor);
+				pInstance.m_vCircleRender[j] = default(VertexPositionColor);
 			}
-			return escPlayer;
+			return pInstance;
 		}
 
 		public override void Init(int x, int y)
@@ -195,101 +195,100 @@ namespace Escape
 			base.Init(x, y);
 			// 4 is the stop value for move, last move and control state; with last move at stop,
 			// no direction is barred as a reversal.
-			this.m_eNextMove = 4;
-			this.m_eLastMove = 4;
-			this.m_eControlState = 4;
-			this.m_eLastAnimState = -1;
-			this.m_eAnimState = -1;
-			this.m_eState = 0;
+			this.m_eNextMove = PLAYER_CTRL_STATE_STOP;
+			this.m_eLastMove = PLAYER_CTRL_STATE_STOP;
+			this.m_eControlState = PLAYER_CTRL_STATE_STOP;
+			this.m_eLastAnimState = PLAYER_ANIM_NONE;
+			this.m_eAnimState = PLAYER_ANIM_NONE;
+			this.m_eState = PLAYER_STATE_IDLE;
 			this.m_iTilesJumped = 0;
-			this.m_eTouchState = 1;
-			this.m_eNextAnim = -1;
+			this.m_eTouchState = PLAYER_TOUCH_TIME_END;
+			this.m_eNextAnim = PLAYER_ANIM_NONE;
 			this.m_fMoveDistance = -1f;
-			this.m_vNextTile.X = (float)x;
-			this.m_vNextTile.Y = (float)y;
+			this.m_vNextTile.X = x;
+			this.m_vNextTile.Y = y;
 			this.SetMoveDistance(0);
 			// Stays inactive until InitAssets has created the animation controllers.
-			this.SetState(3);
+			this.SetState(PLAYER_STATE_INACTIVE);
 		}
 
 		public override void InitAssets()
 		{
-			EscapeGameManager.eGameMode gameMode = EscapeGameManager.getInstance().getGameMode();
-			switch (gameMode)
+			switch (EscapeGameManager.getInstance().getGameMode())
 			{
 			case EscapeGameManager.eGameMode.GAME_MODE_INTRO:
 			case EscapeGameManager.eGameMode.GAME_MODE_EASY:
-				this.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[2];
+				this.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_CHARACTER_NORM2];
 				break;
 			case EscapeGameManager.eGameMode.GAME_MODE_INTRO_2:
 			case EscapeGameManager.eGameMode.GAME_MODE_MEDIUM:
-				this.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[1];
+				this.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_CHARACTER_NORM1];
 				break;
 			case EscapeGameManager.eGameMode.GAME_MODE_HARD:
 			default:
-				this.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[0];
+				this.m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_CHARACTER_NORM];
 				break;
 			}
 			this.m_pMainAnimControllerData = this.m_pMainAnimController.ControllerData(0f);
-			this.SetAnimState(0);
-			this.m_eNextAnim = 0;
-			this.m_pFailAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[7];
+			this.SetAnimState(PLAYER_ANIM_IDLE_1);
+			this.m_eNextAnim = PLAYER_ANIM_IDLE_1;
+			this.m_pFailAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_DEFEAT_RAIN];
 			this.m_pFailAnimControllerData = this.m_pFailAnimController.ControllerData(0f);
 			this.m_pFailAnimControllerData.SetActiveAnimation(AnimationConstants.ANI_ANIMID(768));
-			this.m_pSuccessAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[6];
+			this.m_pSuccessAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_VICTORY_BIRDS];
 			this.m_pSuccessAnimControllerData = this.m_pSuccessAnimController.ControllerData(0f);
 			this.m_pSuccessAnimControllerData.SetActiveAnimation(AnimationConstants.ANI_ANIMID(1792));
 			// Only a player still inactive from Init is switched to idle here, so reloading assets
 			// does not reset a win or loss.
-			if (3 == this.GetState())
+			if (PLAYER_STATE_INACTIVE == this.GetState())
 			{
-				this.SetState(0);
+				this.SetState(PLAYER_STATE_IDLE);
 			}
 			base.InitAssets();
 		}
 
 		public override void Render(BasicEffect pEffect)
 		{
-			Vector2 vector = this.m_vPos + this.m_vOffset;
+			Vector2 vDrawPos = this.m_vPos + this.m_vOffset;
 			switch (this.GetState())
 			{
 			// Win and loss overlays are drawn under the player, which is drawn last in every
 			// state.
-			case 1:
+			case PLAYER_STATE_DEAD_WIN:
 				this.m_pSuccessAnimController.setScale(15f);
-				this.m_pSuccessAnimController.Render(false, vector, 3.1415927f, 1f, 1f, 1f, ref this.m_pSuccessAnimControllerData, 1f);
+				this.m_pSuccessAnimController.Render(false, vDrawPos, MathHelper.Pi, 1f, 1f, 1f, ref this.m_pSuccessAnimControllerData, 1f);
 				break;
-			case 2:
+			case PLAYER_STATE_DEAD_LOSS:
 				this.m_pFailAnimController.setScale(15f);
-				this.m_pFailAnimController.Render(false, vector, 3.1415927f, 1f, 1f, 1f, ref this.m_pFailAnimControllerData, 1f);
+				this.m_pFailAnimController.Render(false, vDrawPos, MathHelper.Pi, 1f, 1f, 1f, ref this.m_pFailAnimControllerData, 1f);
 				break;
 			}
 			this.m_pMainAnimController.setScale(15f);
-			this.m_pMainAnimController.Render(this.m_bFlipRight, vector, 3.1415927f, 1f, 1f, 1f, ref this.m_pMainAnimControllerData, 1f);
+			this.m_pMainAnimController.Render(this.m_bFlipRight, vDrawPos, MathHelper.Pi, 1f, 1f, 1f, ref this.m_pMainAnimControllerData, 1f);
 		}
 
 		public override void Update(float fTimeElapsed)
 		{
 			// A queued move is tried only once control is back at stop, and the queue is cleared
 			// whether or not the move succeeds.
-			if (4 == this.m_eControlState)
+			if (PLAYER_CTRL_STATE_STOP == this.m_eControlState)
 			{
 				switch (this.m_eNextMove)
 				{
-				case 0:
+				case PLAYER_CTRL_STATE_MOVE_LEFT:
 					this.GoLeft();
 					break;
-				case 1:
+				case PLAYER_CTRL_STATE_MOVE_RIGHT:
 					this.GoRight();
 					break;
-				case 2:
+				case PLAYER_CTRL_STATE_MOVE_UP:
 					this.GoUp();
 					break;
-				case 3:
+				case PLAYER_CTRL_STATE_MOVE_DOWN:
 					this.GoDown();
 					break;
 				}
-				this.m_eNextMove = 4;
+				this.m_eNextMove = PLAYER_CTRL_STATE_STOP;
 			}
 			this.UpdateControlState();
 			base.Update(fTimeElapsed);
@@ -302,15 +301,15 @@ namespace Escape
 			this.UpdateAnimation();
 			// Animation advances a fixed 30 ms per update regardless of fElapsed; the idle timers
 			// at 7000 and 15000 and the 2000 defeat shadow time are counted in the same units.
-			this.m_pMainAnimController.Update(ref this.m_pMainAnimControllerData, 30, false);
-			this.m_iAnimTime += 30;
+			this.m_pMainAnimController.Update(ref this.m_pMainAnimControllerData, itlConstants.GAME_ELAPSED_TIME, false);
+			this.m_iAnimTime += itlConstants.GAME_ELAPSED_TIME;
 			switch (this.GetState())
 			{
-			case 1:
-				this.m_pSuccessAnimController.Update(ref this.m_pSuccessAnimControllerData, 30, false);
+			case PLAYER_STATE_DEAD_WIN:
+				this.m_pSuccessAnimController.Update(ref this.m_pSuccessAnimControllerData, itlConstants.GAME_ELAPSED_TIME, false);
 				return;
-			case 2:
-				this.m_pFailAnimController.Update(ref this.m_pFailAnimControllerData, 30, false);
+			case PLAYER_STATE_DEAD_LOSS:
+				this.m_pFailAnimController.Update(ref this.m_pFailAnimControllerData, itlConstants.GAME_ELAPSED_TIME, false);
 				return;
 			}
 		}
@@ -339,7 +338,7 @@ namespace Escape
 		{
 			if (EscapeGameManager.getInstance().getGameState() == EscapeGameManager.eGameState.GAME_STATE_PLAY && !EscapeGameManager.getInstance().getPlayer().GoLeft())
 			{
-				EscapeGameManager.getInstance().getPlayer().m_eNextMove = 0;
+				EscapeGameManager.getInstance().getPlayer().m_eNextMove = PLAYER_CTRL_STATE_MOVE_LEFT;
 			}
 			return false;
 		}
@@ -348,7 +347,7 @@ namespace Escape
 		{
 			if (EscapeGameManager.getInstance().getGameState() == EscapeGameManager.eGameState.GAME_STATE_PLAY && !EscapeGameManager.getInstance().getPlayer().GoRight())
 			{
-				EscapeGameManager.getInstance().getPlayer().m_eNextMove = 1;
+				EscapeGameManager.getInstance().getPlayer().m_eNextMove = PLAYER_CTRL_STATE_MOVE_RIGHT;
 			}
 			return false;
 		}
@@ -357,7 +356,7 @@ namespace Escape
 		{
 			if (EscapeGameManager.getInstance().getGameState() == EscapeGameManager.eGameState.GAME_STATE_PLAY && !EscapeGameManager.getInstance().getPlayer().GoDown())
 			{
-				EscapeGameManager.getInstance().getPlayer().m_eNextMove = 3;
+				EscapeGameManager.getInstance().getPlayer().m_eNextMove = PLAYER_CTRL_STATE_MOVE_DOWN;
 			}
 			return false;
 		}
@@ -366,7 +365,7 @@ namespace Escape
 		{
 			if (EscapeGameManager.getInstance().getGameState() == EscapeGameManager.eGameState.GAME_STATE_PLAY && !EscapeGameManager.getInstance().getPlayer().GoUp())
 			{
-				EscapeGameManager.getInstance().getPlayer().m_eNextMove = 2;
+				EscapeGameManager.getInstance().getPlayer().m_eNextMove = PLAYER_CTRL_STATE_MOVE_UP;
 			}
 			return false;
 		}
@@ -375,75 +374,75 @@ namespace Escape
 		{
 			// A move is refused while one is in progress, and a move straight back the way the
 			// piece just came is never allowed.
-			if (1 == this.m_eTouchState && 4 == this.m_eControlState && 1 != this.m_eLastMove)
+			if (PLAYER_TOUCH_TIME_END == this.m_eTouchState && PLAYER_CTRL_STATE_STOP == this.m_eControlState && PLAYER_CTRL_STATE_MOVE_RIGHT != this.m_eLastMove)
 			{
-				int nextTile = this.GetNextTile(0, ref this.m_vNextTile);
-				if (nextTile > 0)
+				int iDistance = this.GetNextTile(PLAYER_CTRL_STATE_MOVE_LEFT, ref this.m_vNextTile);
+				if (iDistance > 0)
 				{
-					this.m_eTouchState = 0;
-					this.m_eControlState = 0;
-					this.SetMoveDistance(nextTile);
-					EngineManager.Instance.GetAudioManager().PlaySound(1);
+					this.m_eTouchState = PLAYER_TOUCH_TIME_BEGAN;
+					this.m_eControlState = PLAYER_CTRL_STATE_MOVE_LEFT;
+					this.SetMoveDistance(iDistance);
+					EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_JUMP);
 					return true;
 				}
 			}
 			// Any refused move, including one refused mid-hop, asks for the invalid-move
 			// animation; CleanAnimState lets it interrupt only idle animations.
-			this.m_eNextAnim = 13;
+			this.m_eNextAnim = PLAYER_ANIM_INVALID;
 			return false;
 		}
 
 		public bool GoRight()
 		{
-			if (1 == this.m_eTouchState && 4 == this.m_eControlState && this.m_eLastMove != 0)
+			if (PLAYER_TOUCH_TIME_END == this.m_eTouchState && PLAYER_CTRL_STATE_STOP == this.m_eControlState && this.m_eLastMove != PLAYER_CTRL_STATE_MOVE_LEFT)
 			{
-				int nextTile = this.GetNextTile(1, ref this.m_vNextTile);
-				if (nextTile > 0)
+				int iDistance = this.GetNextTile(PLAYER_CTRL_STATE_MOVE_RIGHT, ref this.m_vNextTile);
+				if (iDistance > 0)
 				{
-					this.m_eTouchState = 0;
-					this.m_eControlState = 1;
-					this.SetMoveDistance(nextTile);
-					EngineManager.Instance.GetAudioManager().PlaySound(1);
+					this.m_eTouchState = PLAYER_TOUCH_TIME_BEGAN;
+					this.m_eControlState = PLAYER_CTRL_STATE_MOVE_RIGHT;
+					this.SetMoveDistance(iDistance);
+					EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_JUMP);
 					return true;
 				}
 			}
-			this.m_eNextAnim = 13;
+			this.m_eNextAnim = PLAYER_ANIM_INVALID;
 			return false;
 		}
 
 		public bool GoDown()
 		{
-			if (1 == this.m_eTouchState && 4 == this.m_eControlState && 2 != this.m_eLastMove)
+			if (PLAYER_TOUCH_TIME_END == this.m_eTouchState && PLAYER_CTRL_STATE_STOP == this.m_eControlState && PLAYER_CTRL_STATE_MOVE_UP != this.m_eLastMove)
 			{
-				int nextTile = this.GetNextTile(3, ref this.m_vNextTile);
-				if (nextTile > 0)
+				int iDistance = this.GetNextTile(PLAYER_CTRL_STATE_MOVE_DOWN, ref this.m_vNextTile);
+				if (iDistance > 0)
 				{
-					this.m_eTouchState = 0;
-					this.m_eControlState = 3;
-					this.SetMoveDistance(nextTile);
-					EngineManager.Instance.GetAudioManager().PlaySound(1);
+					this.m_eTouchState = PLAYER_TOUCH_TIME_BEGAN;
+					this.m_eControlState = PLAYER_CTRL_STATE_MOVE_DOWN;
+					this.SetMoveDistance(iDistance);
+					EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_JUMP);
 					return true;
 				}
 			}
-			this.m_eNextAnim = 13;
+			this.m_eNextAnim = PLAYER_ANIM_INVALID;
 			return false;
 		}
 
 		public bool GoUp()
 		{
-			if (1 == this.m_eTouchState && 4 == this.m_eControlState && 3 != this.m_eLastMove)
+			if (PLAYER_TOUCH_TIME_END == this.m_eTouchState && PLAYER_CTRL_STATE_STOP == this.m_eControlState && PLAYER_CTRL_STATE_MOVE_DOWN != this.m_eLastMove)
 			{
-				int nextTile = this.GetNextTile(2, ref this.m_vNextTile);
-				if (nextTile > 0)
+				int iDistance = this.GetNextTile(PLAYER_CTRL_STATE_MOVE_UP, ref this.m_vNextTile);
+				if (iDistance > 0)
 				{
-					this.m_eTouchState = 0;
-					this.m_eControlState = 2;
-					this.SetMoveDistance(nextTile);
-					EngineManager.Instance.GetAudioManager().PlaySound(1);
+					this.m_eTouchState = PLAYER_TOUCH_TIME_BEGAN;
+					this.m_eControlState = PLAYER_CTRL_STATE_MOVE_UP;
+					this.SetMoveDistance(iDistance);
+					EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_JUMP);
 					return true;
 				}
 			}
-			this.m_eNextAnim = 13;
+			this.m_eNextAnim = PLAYER_ANIM_INVALID;
 			return false;
 		}
 
@@ -454,29 +453,28 @@ namespace Escape
 		/// </summary>
 		public void RenderShadow()
 		{
-			Vector2 vector = this.m_vPos + this.m_vOffset;
+			Vector2 vDrawPos = this.m_vPos + this.m_vOffset;
 			// The gap is shadow Y minus the drawn Y, so it grows as the arc lifts the piece.
-			float num = (36f - (this.m_vShadow.Y - vector.Y) * 0.0625f) * 0.7f;
+			float fScale = (36f - (this.m_vShadow.Y - vDrawPos.Y) * 0.0625f) * 0.7f;
 			switch (EscapeGameManager.getInstance().getGameMode())
 			{
 			case EscapeGameManager.eGameMode.GAME_MODE_INTRO:
 			case EscapeGameManager.eGameMode.GAME_MODE_EASY:
-				num *= 1f;
+				fScale *= 1f;
 				break;
 			case EscapeGameManager.eGameMode.GAME_MODE_INTRO_2:
 			case EscapeGameManager.eGameMode.GAME_MODE_MEDIUM:
-				num *= 0.8f;
+				fScale *= 0.8f;
 				break;
 			case EscapeGameManager.eGameMode.GAME_MODE_HARD:
 			default:
-				num *= 0.6f;
+				fScale *= 0.6f;
 				break;
 			}
-			sbyte eAnimState = this.m_eAnimState;
 			// The shadow is red on defeat, blue on victory and grey otherwise.
-			if (eAnimState != 11)
+			if (this.m_eAnimState != PLAYER_ANIM_DEFEAT)
 			{
-				if (eAnimState != 12)
+				if (this.m_eAnimState != PLAYER_ANIM_VICTORY)
 				{
 					this.m_shadowColour.R = 150;
 					this.m_shadowColour.G = 150;
@@ -499,38 +497,38 @@ namespace Escape
 				this.m_shadowColour.A = 255;
 			}
 			this.m_matTransform.Identity();
-			this.m_matTransform.Scale(num, num);
+			this.m_matTransform.Scale(fScale, fScale);
 			this.m_matTransform.Transform(this.m_vShadow.X, this.m_vShadow.Y);
-			int num2 = 0;
-			for (int i = 0; i < 16; i++)
+			int iVertex = 0;
+			for (int i = 0; i < SEGMENTS_SHADOW - 1; i++)
 			{
-				this.m_vCircleRender[num2].Position.X = this.m_vShadow.X;
-				this.m_vCircleRender[num2].Position.Y = this.m_vShadow.Y;
-				num2++;
-				Vector2 vector2 = this.m_matTransform.Mult(this.m_vCircle[i + 1]);
-				this.m_vCircleRender[num2].Position.X = vector2.X;
-				this.m_vCircleRender[num2].Position.Y = vector2.Y;
-				num2++;
-				vector2 = this.m_matTransform.Mult(this.m_vCircle[i]);
-				this.m_vCircleRender[num2].Position.X = vector2.X;
-				this.m_vCircleRender[num2].Position.Y = vector2.Y;
-				num2++;
+				this.m_vCircleRender[iVertex].Position.X = this.m_vShadow.X;
+				this.m_vCircleRender[iVertex].Position.Y = this.m_vShadow.Y;
+				iVertex++;
+				Vector2 vPoint = this.m_matTransform.Mult(this.m_vCircle[i + 1]);
+				this.m_vCircleRender[iVertex].Position.X = vPoint.X;
+				this.m_vCircleRender[iVertex].Position.Y = vPoint.Y;
+				iVertex++;
+				vPoint = this.m_matTransform.Mult(this.m_vCircle[i]);
+				this.m_vCircleRender[iVertex].Position.X = vPoint.X;
+				this.m_vCircleRender[iVertex].Position.Y = vPoint.Y;
+				iVertex++;
 			}
 			// 17 is the triangle count, not the vertex count; 16 triangles use 48 of the 51
 			// vertices.
-			this.DrawPolygon(this.m_vCircleRender, 17, this.m_shadowColour);
+			this.DrawPolygon(this.m_vCircleRender, SEGMENTS_SHADOW, this.m_shadowColour);
 		}
 
 		protected override bool InitState()
 		{
 			byte state = this.GetState();
-			if (state != 1)
+			if (state != PLAYER_STATE_DEAD_WIN)
 			{
-				if (state != 2)
+				if (state != PLAYER_STATE_DEAD_LOSS)
 				{
 					return false;
 				}
-				this.m_iAnimDeadState = 0;
+				this.m_iAnimDeadState = PLAYER_ANIM_DEAD_1;
 				this.m_pFailAnimControllerData.SetActiveAnimation(AnimationConstants.ANI_ANIMID(768));
 			}
 			else
@@ -547,223 +545,223 @@ namespace Escape
 		/// </summary>
 		protected override bool InitAnimState()
 		{
-			int num = 0;
+			int iAnim = 0;
 			switch (this.m_eAnimState)
 			{
-			case 0:
+			case PLAYER_ANIM_IDLE_1:
 				this.m_iAnimTime = 0;
 				switch (this.m_eLastMove)
 				{
-				case 0:
-				case 1:
-					num = 16;
+				case PLAYER_CTRL_STATE_MOVE_LEFT:
+				case PLAYER_CTRL_STATE_MOVE_RIGHT:
+					iAnim = 16;
 					break;
-				case 3:
-					num = 4;
+				case PLAYER_CTRL_STATE_MOVE_DOWN:
+					iAnim = 4;
 					break;
-				case 2:
+				case PLAYER_CTRL_STATE_MOVE_UP:
 				default:
-					num = 28;
+					iAnim = 28;
 					break;
 				}
-				this.m_bFlipRight = (1 == (int)this.m_eLastMove);
+				this.m_bFlipRight = (PLAYER_CTRL_STATE_MOVE_RIGHT == this.m_eLastMove);
 				break;
-			case 1:
+			case PLAYER_ANIM_IDLE_2_1:
 				switch (this.m_eLastMove)
 				{
-				case 0:
-				case 1:
-					num = 17;
+				case PLAYER_CTRL_STATE_MOVE_LEFT:
+				case PLAYER_CTRL_STATE_MOVE_RIGHT:
+					iAnim = 17;
 					break;
-				case 3:
-					num = 5;
+				case PLAYER_CTRL_STATE_MOVE_DOWN:
+					iAnim = 5;
 					break;
-				case 2:
+				case PLAYER_CTRL_STATE_MOVE_UP:
 				default:
-					num = 29;
+					iAnim = 29;
 					break;
 				}
-				this.m_bFlipRight = (1 == (int)this.m_eLastMove);
+				this.m_bFlipRight = (PLAYER_CTRL_STATE_MOVE_RIGHT == this.m_eLastMove);
 				break;
-			case 2:
+			case PLAYER_ANIM_IDLE_2_2:
 				switch (this.m_eLastMove)
 				{
-				case 0:
-				case 1:
-					num = 18;
+				case PLAYER_CTRL_STATE_MOVE_LEFT:
+				case PLAYER_CTRL_STATE_MOVE_RIGHT:
+					iAnim = 18;
 					break;
-				case 3:
-					num = 6;
+				case PLAYER_CTRL_STATE_MOVE_DOWN:
+					iAnim = 6;
 					break;
-				case 2:
+				case PLAYER_CTRL_STATE_MOVE_UP:
 				default:
-					num = 30;
+					iAnim = 30;
 					break;
 				}
-				this.m_bFlipRight = (1 == (int)this.m_eLastMove);
+				this.m_bFlipRight = (PLAYER_CTRL_STATE_MOVE_RIGHT == this.m_eLastMove);
 				break;
-			case 3:
+			case PLAYER_ANIM_IDLE_3_1:
 				switch (this.m_eLastMove)
 				{
-				case 0:
-				case 1:
-					num = 19;
+				case PLAYER_CTRL_STATE_MOVE_LEFT:
+				case PLAYER_CTRL_STATE_MOVE_RIGHT:
+					iAnim = 19;
 					break;
-				case 3:
-					num = 7;
+				case PLAYER_CTRL_STATE_MOVE_DOWN:
+					iAnim = 7;
 					break;
-				case 2:
+				case PLAYER_CTRL_STATE_MOVE_UP:
 				default:
-					num = 31;
+					iAnim = 31;
 					break;
 				}
-				this.m_bFlipRight = (1 == (int)this.m_eLastMove);
+				this.m_bFlipRight = (PLAYER_CTRL_STATE_MOVE_RIGHT == this.m_eLastMove);
 				break;
-			case 4:
+			case PLAYER_ANIM_IDLE_3_2:
 				switch (this.m_eLastMove)
 				{
-				case 0:
-				case 1:
-					num = 20;
+				case PLAYER_CTRL_STATE_MOVE_LEFT:
+				case PLAYER_CTRL_STATE_MOVE_RIGHT:
+					iAnim = 20;
 					break;
-				case 3:
-					num = 8;
+				case PLAYER_CTRL_STATE_MOVE_DOWN:
+					iAnim = 8;
 					break;
-				case 2:
+				case PLAYER_CTRL_STATE_MOVE_UP:
 				default:
-					num = 32;
+					iAnim = 32;
 					break;
 				}
-				this.m_bFlipRight = (1 == (int)this.m_eLastMove);
+				this.m_bFlipRight = (PLAYER_CTRL_STATE_MOVE_RIGHT == this.m_eLastMove);
 				break;
-			case 5:
+			case PLAYER_ANIM_HOP_START:
 				switch (this.m_eControlState)
 				{
-				case 0:
-				case 1:
-					num = 13;
+				case PLAYER_CTRL_STATE_MOVE_LEFT:
+				case PLAYER_CTRL_STATE_MOVE_RIGHT:
+					iAnim = 13;
 					break;
-				case 3:
-					num = 1;
+				case PLAYER_CTRL_STATE_MOVE_DOWN:
+					iAnim = 1;
 					break;
-				case 2:
+				case PLAYER_CTRL_STATE_MOVE_UP:
 				default:
-					num = 25;
+					iAnim = 25;
 					break;
 				}
-				this.m_bFlipRight = (1 == (int)this.m_eControlState);
+				this.m_bFlipRight = (PLAYER_CTRL_STATE_MOVE_RIGHT == this.m_eControlState);
 				break;
-			case 6:
+			case PLAYER_ANIM_HOP_AIR:
 				switch (this.m_eControlState)
 				{
-				case 0:
-				case 1:
-					num = 15;
+				case PLAYER_CTRL_STATE_MOVE_LEFT:
+				case PLAYER_CTRL_STATE_MOVE_RIGHT:
+					iAnim = 15;
 					break;
-				case 3:
-					num = 3;
+				case PLAYER_CTRL_STATE_MOVE_DOWN:
+					iAnim = 3;
 					break;
-				case 2:
+				case PLAYER_CTRL_STATE_MOVE_UP:
 				default:
-					num = 27;
+					iAnim = 27;
 					break;
 				}
-				this.m_bFlipRight = (1 == (int)this.m_eControlState);
+				this.m_bFlipRight = (PLAYER_CTRL_STATE_MOVE_RIGHT == this.m_eControlState);
 				break;
-			case 7:
+			case PLAYER_ANIM_HOP_END:
 				switch (this.m_eLastMove)
 				{
-				case 0:
-				case 1:
-					num = 14;
+				case PLAYER_CTRL_STATE_MOVE_LEFT:
+				case PLAYER_CTRL_STATE_MOVE_RIGHT:
+					iAnim = 14;
 					break;
-				case 3:
-					num = 2;
+				case PLAYER_CTRL_STATE_MOVE_DOWN:
+					iAnim = 2;
 					break;
-				case 2:
+				case PLAYER_CTRL_STATE_MOVE_UP:
 				default:
-					num = 26;
+					iAnim = 26;
 					break;
 				}
-				this.m_bFlipRight = (1 == (int)this.m_eLastMove);
+				this.m_bFlipRight = (PLAYER_CTRL_STATE_MOVE_RIGHT == this.m_eLastMove);
 				break;
-			case 8:
+			case PLAYER_ANIM_JUMP_START:
 				switch (this.m_eControlState)
 				{
-				case 0:
-				case 1:
-					num = 22;
+				case PLAYER_CTRL_STATE_MOVE_LEFT:
+				case PLAYER_CTRL_STATE_MOVE_RIGHT:
+					iAnim = 22;
 					break;
-				case 3:
-					num = 10;
+				case PLAYER_CTRL_STATE_MOVE_DOWN:
+					iAnim = 10;
 					break;
-				case 2:
+				case PLAYER_CTRL_STATE_MOVE_UP:
 				default:
-					num = 34;
+					iAnim = 34;
 					break;
 				}
-				this.m_bFlipRight = (1 == (int)this.m_eControlState);
+				this.m_bFlipRight = (PLAYER_CTRL_STATE_MOVE_RIGHT == this.m_eControlState);
 				break;
-			case 9:
+			case PLAYER_ANIM_JUMP_AIR:
 				switch (this.m_eControlState)
 				{
-				case 0:
-				case 1:
-					num = 24;
+				case PLAYER_CTRL_STATE_MOVE_LEFT:
+				case PLAYER_CTRL_STATE_MOVE_RIGHT:
+					iAnim = 24;
 					break;
-				case 3:
-					num = 12;
+				case PLAYER_CTRL_STATE_MOVE_DOWN:
+					iAnim = 12;
 					break;
 				default:
-					num = 36;
+					iAnim = 36;
 					break;
 				}
-				this.m_bFlipRight = (1 == (int)this.m_eControlState);
+				this.m_bFlipRight = (PLAYER_CTRL_STATE_MOVE_RIGHT == this.m_eControlState);
 				break;
-			case 10:
+			case PLAYER_ANIM_JUMP_END:
 				switch (this.m_eLastMove)
 				{
-				case 0:
-				case 1:
-					num = 23;
+				case PLAYER_CTRL_STATE_MOVE_LEFT:
+				case PLAYER_CTRL_STATE_MOVE_RIGHT:
+					iAnim = 23;
 					break;
-				case 3:
-					num = 11;
+				case PLAYER_CTRL_STATE_MOVE_DOWN:
+					iAnim = 11;
 					break;
 				default:
-					num = 35;
+					iAnim = 35;
 					break;
 				}
-				this.m_bFlipRight = (1 == (int)this.m_eLastMove);
+				this.m_bFlipRight = (PLAYER_CTRL_STATE_MOVE_RIGHT == this.m_eLastMove);
 				break;
-			case 11:
-				EngineManager.Instance.GetAudioManager().PlaySound(3);
-				num = 0;
+			case PLAYER_ANIM_DEFEAT:
+				EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_FAIL);
+				iAnim = 0;
 				break;
-			case 12:
-				EngineManager.Instance.GetAudioManager().PlaySound(0);
-				num = 37;
+			case PLAYER_ANIM_VICTORY:
+				EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_SUCCESS);
+				iAnim = 37;
 				break;
-			case 13:
+			case PLAYER_ANIM_INVALID:
 				switch (this.m_eLastMove)
 				{
-				case 0:
-				case 1:
-					num = 21;
+				case PLAYER_CTRL_STATE_MOVE_LEFT:
+				case PLAYER_CTRL_STATE_MOVE_RIGHT:
+					iAnim = 21;
 					break;
-				case 3:
-					num = 9;
+				case PLAYER_CTRL_STATE_MOVE_DOWN:
+					iAnim = 9;
 					break;
 				default:
-					num = 33;
+					iAnim = 33;
 					break;
 				}
-				this.m_bFlipRight = (1 == (int)this.m_eLastMove);
+				this.m_bFlipRight = (PLAYER_CTRL_STATE_MOVE_RIGHT == this.m_eLastMove);
 				break;
 			default:
 				return false;
 			}
-			this.m_pMainAnimControllerData.SetActiveAnimation(AnimationConstants.ANI_ANIMID(num));
+			this.m_pMainAnimControllerData.SetActiveAnimation(AnimationConstants.ANI_ANIMID(iAnim));
 			return base.InitAnimState();
 		}
 
@@ -771,15 +769,15 @@ namespace Escape
 		{
 			// The invalid-move animation may replace only idle states 0..4, so it never cuts into
 			// a hop, landing, win or defeat.
-			if (eNewState == 13)
+			if (eNewState == PLAYER_ANIM_INVALID)
 			{
 				switch (this.m_eAnimState)
 				{
-				case 0:
-				case 1:
-				case 2:
-				case 3:
-				case 4:
+				case PLAYER_ANIM_IDLE_1:
+				case PLAYER_ANIM_IDLE_2_1:
+				case PLAYER_ANIM_IDLE_2_2:
+				case PLAYER_ANIM_IDLE_3_1:
+				case PLAYER_ANIM_IDLE_3_2:
 					return true;
 				}
 				return false;
@@ -787,7 +785,7 @@ namespace Escape
 			return base.CleanAnimState(eNewState);
 		}
 
-		protected void DrawPolygon(VertexPositionColor[] vertices, int vertexCount, Color color)
+		protected void DrawPolygon(VertexPositionColor[] vertices, int primitiveCount, Color color)
 		{
 			BasicEffect hudEffect = MainApp.getInstance.getHudEffect;
 			// Texturing is turned off for the untextured fan and back on afterwards, since the
@@ -798,7 +796,7 @@ namespace Escape
 			{
 				vertices[i].Color = color;
 			}
-			MainApp.graphics.GraphicsDevice.DrawUserPrimitives<VertexPositionColor>(PrimitiveType.TriangleList, vertices, 0, vertexCount);
+			MainApp.graphics.GraphicsDevice.DrawUserPrimitives<VertexPositionColor>(PrimitiveType.TriangleList, vertices, 0, primitiveCount);
 			hudEffect.TextureEnabled = true;
 		}
 
@@ -811,14 +809,14 @@ namespace Escape
 		{
 			// Repeated calls with the same distance do nothing, which also stops the ripple and
 			// grid snap from repeating.
-			if (this.m_fMoveDistance == (float)iMove)
+			if (this.m_fMoveDistance == iMove)
 			{
 				return;
 			}
 			if (iMove > 0)
 			{
-				EscapeGameManager.getInstance().getGrid((int)this.m_vGridPos.X, (int)this.m_vGridPos.Y).SetState(0);
-				EscapeGameManager.getInstance().getGrid((int)this.m_vGridPos.X, (int)this.m_vGridPos.Y).SetAnimState(2);
+				EscapeGameManager.getInstance().getGrid((int)this.m_vGridPos.X, (int)this.m_vGridPos.Y).SetState(escTile.TILE_STATE_OFF);
+				EscapeGameManager.getInstance().getGrid((int)this.m_vGridPos.X, (int)this.m_vGridPos.Y).SetAnimState(escTile.TILE_ANIM_JUMP_OFF);
 			}
 			// The ripple reads the old grid position, so it must run before m_vGridPos is
 			// overwritten.
@@ -828,28 +826,27 @@ namespace Escape
 			// The logical position jumps to the target at once; UpdateScreenPos draws the piece
 			// back along the path as the distance shrinks.
 			this.UpdateScreenToGridPos();
-			this.m_fMoveDistance = (float)iMove;
-			this.m_fMoveTotalHalf = (float)iMove * 0.5f;
-			EscapeGameManager.eGameMode gameMode = EscapeGameManager.getInstance().getGameMode();
-			switch (gameMode)
+			this.m_fMoveDistance = iMove;
+			this.m_fMoveTotalHalf = iMove * 0.5f;
+			switch (EscapeGameManager.getInstance().getGameMode())
 			{
 			case EscapeGameManager.eGameMode.GAME_MODE_INTRO:
 			case EscapeGameManager.eGameMode.GAME_MODE_EASY:
 				// Speed grows with the square root of the hop length in tiles, so long jumps take
 				// longer but not proportionally. Example: 4 tiles moves twice as fast per frame as
 				// 1 tile, so it takes twice the frames.
-				this.m_fMoveSpeed = (float)Math.Sqrt((double)((float)iMove / this.m_vGridSize.X)) * this.PLAYER_EASY_MOVE_FACTOR;
+				this.m_fMoveSpeed = (float)Math.Sqrt(iMove / this.m_vGridSize.X) * this.PLAYER_EASY_MOVE_FACTOR;
 				break;
 			case EscapeGameManager.eGameMode.GAME_MODE_INTRO_2:
 			case EscapeGameManager.eGameMode.GAME_MODE_MEDIUM:
-				this.m_fMoveSpeed = (float)Math.Sqrt((double)((float)iMove / this.m_vGridSize.X)) * this.PLAYER_MEDIUM_MOVE_FACTOR;
+				this.m_fMoveSpeed = (float)Math.Sqrt(iMove / this.m_vGridSize.X) * this.PLAYER_MEDIUM_MOVE_FACTOR;
 				break;
 			case EscapeGameManager.eGameMode.GAME_MODE_HARD:
 			default:
-				this.m_fMoveSpeed = (float)Math.Sqrt((double)((float)iMove / this.m_vGridSize.X)) * this.PLAYER_HARD_MOVE_FACTOR;
+				this.m_fMoveSpeed = (float)Math.Sqrt(iMove / this.m_vGridSize.X) * this.PLAYER_HARD_MOVE_FACTOR;
 				break;
 			}
-			this.m_eNextAnim = 8;
+			this.m_eNextAnim = PLAYER_ANIM_JUMP_START;
 		}
 
 		/// <summary>
@@ -858,53 +855,52 @@ namespace Escape
 		/// </summary>
 		protected int GetNextTile(byte iMoveDirection)
 		{
-			byte b = iMoveDirection;
-			switch (b)
+			switch (iMoveDirection)
 			{
-			case 0:
+			case PLAYER_CTRL_STATE_MOVE_LEFT:
 			{
 				for (int i = (int)this.m_vGridPos.X - 1; i >= 0; i--)
 				{
-					escTile grid = EscapeGameManager.getInstance().getGrid(i, (int)this.m_vGridPos.Y);
-					if (1 == grid.GetState())
+					escTile pTile = EscapeGameManager.getInstance().getGrid(i, (int)this.m_vGridPos.Y);
+					if (escTile.TILE_STATE_ON == pTile.GetState())
 					{
-						return (int)(this.m_vGridPos.X - (float)i) * (int)this.m_vGridSize.X;
+						return (int)(this.m_vGridPos.X - i) * (int)this.m_vGridSize.X;
 					}
 				}
 				break;
 			}
-			case 1:
+			case PLAYER_CTRL_STATE_MOVE_RIGHT:
 			{
 				int i;
-				for (i = (int)this.m_vGridPos.X + 1; i < 12; i++)
+				for (i = (int)this.m_vGridPos.X + 1; i < (int)EscapeGameManager.eGridParams.PARAM_GRID_NUM_WIDE; i++)
 				{
-					escTile grid2 = EscapeGameManager.getInstance().getGrid(i, (int)this.m_vGridPos.Y);
-					if (1 == grid2.GetState())
+					escTile pTile = EscapeGameManager.getInstance().getGrid(i, (int)this.m_vGridPos.Y);
+					if (escTile.TILE_STATE_ON == pTile.GetState())
 					{
 						return (i - (int)this.m_vGridPos.X) * (int)this.m_vGridSize.X;
 					}
 				}
 				break;
 			}
-			case 2:
+			case PLAYER_CTRL_STATE_MOVE_UP:
 			{
 				for (int i = (int)this.m_vGridPos.Y - 1; i >= 0; i--)
 				{
-					escTile grid3 = EscapeGameManager.getInstance().getGrid((int)this.m_vGridPos.X, i);
-					if (1 == grid3.GetState())
+					escTile pTile = EscapeGameManager.getInstance().getGrid((int)this.m_vGridPos.X, i);
+					if (escTile.TILE_STATE_ON == pTile.GetState())
 					{
-						return (int)(this.m_vGridPos.Y - (float)i) * (int)this.m_vGridSize.Y;
+						return (int)(this.m_vGridPos.Y - i) * (int)this.m_vGridSize.Y;
 					}
 				}
 				break;
 			}
-			case 3:
+			case PLAYER_CTRL_STATE_MOVE_DOWN:
 			{
 				int i;
-				for (i = (int)this.m_vGridPos.Y + 1; i < 12; i++)
+				for (i = (int)this.m_vGridPos.Y + 1; i < (int)EscapeGameManager.eGridParams.PARAM_GRID_NUM_HIGH; i++)
 				{
-					escTile grid4 = EscapeGameManager.getInstance().getGrid((int)this.m_vGridPos.X, i);
-					if (1 == grid4.GetState())
+					escTile pTile = EscapeGameManager.getInstance().getGrid((int)this.m_vGridPos.X, i);
+					if (escTile.TILE_STATE_ON == pTile.GetState())
 					{
 						return (i - (int)this.m_vGridPos.Y) * (int)this.m_vGridSize.Y;
 					}
@@ -923,64 +919,63 @@ namespace Escape
 		/// </summary>
 		protected int GetNextTile(byte iMoveDirection, ref Vector2 vNextTile)
 		{
-			byte b = iMoveDirection;
-			switch (b)
+			switch (iMoveDirection)
 			{
-			case 0:
+			case PLAYER_CTRL_STATE_MOVE_LEFT:
 			{
 				for (int i = (int)this.m_vGridPos.X - 1; i >= 0; i--)
 				{
-					escTile grid = EscapeGameManager.getInstance().getGrid(i, (int)this.m_vGridPos.Y);
-					if (1 == grid.GetState())
+					escTile pTile = EscapeGameManager.getInstance().getGrid(i, (int)this.m_vGridPos.Y);
+					if (escTile.TILE_STATE_ON == pTile.GetState())
 					{
-						vNextTile.X = (float)i;
+						vNextTile.X = i;
 						vNextTile.Y = this.m_vGridPos.Y;
 						// Example: player at X = 5, nearest tile at X = 2, cell width 64 gives 3 *
 						// 64 = 192.
-						return (int)(this.m_vGridPos.X - (float)i) * (int)this.m_vGridSize.X;
+						return (int)(this.m_vGridPos.X - i) * (int)this.m_vGridSize.X;
 					}
 				}
 				break;
 			}
-			case 1:
+			case PLAYER_CTRL_STATE_MOVE_RIGHT:
 			{
 				int i;
-				for (i = (int)this.m_vGridPos.X + 1; i < 12; i++)
+				for (i = (int)this.m_vGridPos.X + 1; i < (int)EscapeGameManager.eGridParams.PARAM_GRID_NUM_WIDE; i++)
 				{
-					escTile grid2 = EscapeGameManager.getInstance().getGrid(i, (int)this.m_vGridPos.Y);
-					if (1 == grid2.GetState())
+					escTile pTile = EscapeGameManager.getInstance().getGrid(i, (int)this.m_vGridPos.Y);
+					if (escTile.TILE_STATE_ON == pTile.GetState())
 					{
-						vNextTile.X = (float)i;
+						vNextTile.X = i;
 						vNextTile.Y = this.m_vGridPos.Y;
 						return (i - (int)this.m_vGridPos.X) * (int)this.m_vGridSize.X;
 					}
 				}
 				break;
 			}
-			case 2:
+			case PLAYER_CTRL_STATE_MOVE_UP:
 			{
 				for (int i = (int)this.m_vGridPos.Y - 1; i >= 0; i--)
 				{
-					escTile grid3 = EscapeGameManager.getInstance().getGrid((int)this.m_vGridPos.X, i);
-					if (1 == grid3.GetState())
+					escTile pTile = EscapeGameManager.getInstance().getGrid((int)this.m_vGridPos.X, i);
+					if (escTile.TILE_STATE_ON == pTile.GetState())
 					{
 						vNextTile.X = this.m_vGridPos.X;
-						vNextTile.Y = (float)i;
-						return (int)(this.m_vGridPos.Y - (float)i) * (int)this.m_vGridSize.Y;
+						vNextTile.Y = i;
+						return (int)(this.m_vGridPos.Y - i) * (int)this.m_vGridSize.Y;
 					}
 				}
 				break;
 			}
-			case 3:
+			case PLAYER_CTRL_STATE_MOVE_DOWN:
 			{
 				int i;
-				for (i = (int)this.m_vGridPos.Y + 1; i < 12; i++)
+				for (i = (int)this.m_vGridPos.Y + 1; i < (int)EscapeGameManager.eGridParams.PARAM_GRID_NUM_HIGH; i++)
 				{
-					escTile grid4 = EscapeGameManager.getInstance().getGrid((int)this.m_vGridPos.X, i);
-					if (1 == grid4.GetState())
+					escTile pTile = EscapeGameManager.getInstance().getGrid((int)this.m_vGridPos.X, i);
+					if (escTile.TILE_STATE_ON == pTile.GetState())
 					{
 						vNextTile.X = this.m_vGridPos.X;
-						vNextTile.Y = (float)i;
+						vNextTile.Y = i;
 						return (i - (int)this.m_vGridPos.Y) * (int)this.m_vGridSize.Y;
 					}
 				}
@@ -1005,45 +1000,44 @@ namespace Escape
 				this.m_iMovesList[this.m_iTilesJumped] = this.m_eControlState;
 				this.m_iTilesJumped++;
 				this.m_eLastMove = this.m_eControlState;
-				EscapeGameManager.getInstance().getGrid((int)this.m_vGridPos.X, (int)this.m_vGridPos.Y).SetAnimState(1);
+				EscapeGameManager.getInstance().getGrid((int)this.m_vGridPos.X, (int)this.m_vGridPos.Y).SetAnimState(escTile.TILE_ANIM_LAND_ON);
 				// Win is checked before loss, so landing on the last tile is never also reported
 				// as stuck.
 				if (1 >= EscapeGameManager.getInstance().getTilesLeft())
 				{
-					this.m_eNextAnim = 12;
-					this.SetState(1);
+					this.m_eNextAnim = PLAYER_ANIM_VICTORY;
+					this.SetState(PLAYER_STATE_DEAD_WIN);
 				}
-				else if (this.m_eLastMove == 0 || this.GetNextTile(1) == 0)
+				else if (this.m_eLastMove == PLAYER_CTRL_STATE_MOVE_LEFT || this.GetNextTile(PLAYER_CTRL_STATE_MOVE_RIGHT) == 0)
 				{
-					if (1 == this.m_eLastMove || this.GetNextTile(0) == 0)
+					if (PLAYER_CTRL_STATE_MOVE_RIGHT == this.m_eLastMove || this.GetNextTile(PLAYER_CTRL_STATE_MOVE_LEFT) == 0)
 					{
-						if (2 == this.m_eLastMove || this.GetNextTile(3) == 0)
+						if (PLAYER_CTRL_STATE_MOVE_UP == this.m_eLastMove || this.GetNextTile(PLAYER_CTRL_STATE_MOVE_DOWN) == 0)
 						{
-							if (3 == this.m_eLastMove || this.GetNextTile(2) == 0)
+							if (PLAYER_CTRL_STATE_MOVE_DOWN == this.m_eLastMove || this.GetNextTile(PLAYER_CTRL_STATE_MOVE_UP) == 0)
 							{
-								this.m_eNextAnim = 11;
-								this.SetState(2);
+								this.m_eNextAnim = PLAYER_ANIM_DEFEAT;
+								this.SetState(PLAYER_STATE_DEAD_LOSS);
 							}
 						}
 					}
 				}
-				// Re-arms input; Go* methods need touch state 1 and control state 4.
-				this.m_eTouchState = 1;
-				this.m_eControlState = 4;
+				// Re-arms input; Go* methods need PLAYER_TOUCH_TIME_END and PLAYER_CTRL_STATE_STOP.
+				this.m_eTouchState = PLAYER_TOUCH_TIME_END;
+				this.m_eControlState = PLAYER_CTRL_STATE_STOP;
 				return;
 			}
-			byte b = this.m_eControlState;
-			switch (b)
+			switch (this.m_eControlState)
 			{
-			case 0:
-			case 1:
-			case 2:
-			case 3:
+			case PLAYER_CTRL_STATE_MOVE_LEFT:
+			case PLAYER_CTRL_STATE_MOVE_RIGHT:
+			case PLAYER_CTRL_STATE_MOVE_UP:
+			case PLAYER_CTRL_STATE_MOVE_DOWN:
 				// Fixed step per frame; the hop ends once the distance drops below zero, so the
 				// last step may overshoot slightly.
 				this.m_fMoveDistance -= this.m_fMoveSpeed;
 				return;
-			case 4:
+			case PLAYER_CTRL_STATE_STOP:
 				this.m_fMoveDistance = 0f;
 				break;
 			default:
@@ -1053,122 +1047,120 @@ namespace Escape
 
 		protected void UpdateAnimationState()
 		{
-			byte b = this.m_eControlState;
-			switch (b)
+			switch (this.m_eControlState)
 			{
-			case 0:
-			case 1:
-			case 2:
-			case 3:
+			case PLAYER_CTRL_STATE_MOVE_LEFT:
+			case PLAYER_CTRL_STATE_MOVE_RIGHT:
+			case PLAYER_CTRL_STATE_MOVE_UP:
+			case PLAYER_CTRL_STATE_MOVE_DOWN:
 				switch (this.m_eAnimState)
 				{
-				case 5:
+				case PLAYER_ANIM_HOP_START:
 					if (!this.m_pMainAnimControllerData.DoneAnimation())
 					{
 						return;
 					}
-					this.m_eNextAnim = 6;
+					this.m_eNextAnim = PLAYER_ANIM_HOP_AIR;
 					return;
-				case 8:
+				case PLAYER_ANIM_JUMP_START:
 					if (!this.m_pMainAnimControllerData.DoneAnimation())
 					{
 						return;
 					}
-					this.m_eNextAnim = 9;
+					this.m_eNextAnim = PLAYER_ANIM_JUMP_AIR;
 					return;
-				case 6:
-				case 9:
+				case PLAYER_ANIM_HOP_AIR:
+				case PLAYER_ANIM_JUMP_AIR:
 					return;
 				default:
 					switch (this.m_eControlState)
 					{
-					case 0:
-					case 1:
+					case PLAYER_CTRL_STATE_MOVE_LEFT:
+					case PLAYER_CTRL_STATE_MOVE_RIGHT:
 						// Hops of up to two cells use the hop animation, longer ones the jump;
 						// m_fMoveDistance is still the full length on the first frame, when this
 						// is chosen.
 						this.m_eNextAnim = ((this.m_fMoveDistance <= 2f * this.m_vGridSize.X) ? PLAYER_ANIM_HOP_START : PLAYER_ANIM_JUMP_START);
 						return;
-					case 2:
-					case 3:
+					case PLAYER_CTRL_STATE_MOVE_UP:
+					case PLAYER_CTRL_STATE_MOVE_DOWN:
 						this.m_eNextAnim = ((this.m_fMoveDistance <= 2f * this.m_vGridSize.Y) ? PLAYER_ANIM_HOP_START : PLAYER_ANIM_JUMP_START);
 						return;
 					}
 					return;
 				}
-			case 4:
+			case PLAYER_CTRL_STATE_STOP:
 			{
-				sbyte nextAnim = this.m_eNextAnim;
-				switch (nextAnim)
+				switch (this.m_eNextAnim)
 				{
-				case 0:
+				case PLAYER_ANIM_IDLE_1:
 					// Idle escalates with time: the first idle until 7000, the second between 7000
 					// and 15000, then the third.
-					if (7000 > this.m_iAnimTime)
+					if (PLAYER_IDLE_1_TIME > this.m_iAnimTime)
 					{
-						this.m_eNextAnim = 0;
+						this.m_eNextAnim = PLAYER_ANIM_IDLE_1;
 						return;
 					}
-					if (15000 > this.m_iAnimTime)
+					if (PLAYER_IDLE_2_TIME > this.m_iAnimTime)
 					{
-						this.m_eNextAnim = 1;
+						this.m_eNextAnim = PLAYER_ANIM_IDLE_2_1;
 					}
 					return;
-				case 2:
-					if (15000 <= this.m_iAnimTime)
+				case PLAYER_ANIM_IDLE_2_2:
+					if (PLAYER_IDLE_2_TIME <= this.m_iAnimTime)
 					{
-						this.m_eNextAnim = 3;
+						this.m_eNextAnim = PLAYER_ANIM_IDLE_3_1;
 					}
 					break;
-				case 4:
-				case 11:
-				case 12:
+				case PLAYER_ANIM_IDLE_3_2:
+				case PLAYER_ANIM_DEFEAT:
+				case PLAYER_ANIM_VICTORY:
 					return;
 				}
 				switch (this.m_eAnimState)
 				{
-				case 1:
+				case PLAYER_ANIM_IDLE_2_1:
 					if (!this.m_pMainAnimControllerData.DoneAnimation())
 					{
 						return;
 					}
-					this.m_eNextAnim = 2;
+					this.m_eNextAnim = PLAYER_ANIM_IDLE_2_2;
 					return;
-				case 2:
-				case 4:
-				case 5:
-				case 8:
-				case 11:
-				case 12:
+				case PLAYER_ANIM_IDLE_2_2:
+				case PLAYER_ANIM_IDLE_3_2:
+				case PLAYER_ANIM_HOP_START:
+				case PLAYER_ANIM_JUMP_START:
+				case PLAYER_ANIM_DEFEAT:
+				case PLAYER_ANIM_VICTORY:
 					return;
-				case 3:
+				case PLAYER_ANIM_IDLE_3_1:
 					break;
-				case 6:
-					this.m_eNextAnim = 7;
+				case PLAYER_ANIM_HOP_AIR:
+					this.m_eNextAnim = PLAYER_ANIM_HOP_END;
 					return;
-				case 7:
+				case PLAYER_ANIM_HOP_END:
 					if (!this.m_pMainAnimControllerData.DoneAnimation())
 					{
 						return;
 					}
-					this.m_eNextAnim = 0;
+					this.m_eNextAnim = PLAYER_ANIM_IDLE_1;
 					return;
-				case 9:
-					this.m_eNextAnim = 10;
+				case PLAYER_ANIM_JUMP_AIR:
+					this.m_eNextAnim = PLAYER_ANIM_JUMP_END;
 					return;
-				case 10:
+				case PLAYER_ANIM_JUMP_END:
 					if (!this.m_pMainAnimControllerData.DoneAnimation())
 					{
 						return;
 					}
-					this.m_eNextAnim = 0;
+					this.m_eNextAnim = PLAYER_ANIM_IDLE_1;
 					return;
-				case 13:
+				case PLAYER_ANIM_INVALID:
 					if (!this.m_pMainAnimControllerData.DoneAnimation())
 					{
 						return;
 					}
-					this.m_eNextAnim = 0;
+					this.m_eNextAnim = PLAYER_ANIM_IDLE_1;
 					return;
 				default:
 					return;
@@ -1176,7 +1168,7 @@ namespace Escape
 				// Reached for anim state 3 only: once its first part ends the second part follows.
 				if (this.m_pMainAnimControllerData.DoneAnimation())
 				{
-					this.m_eNextAnim = 4;
+					this.m_eNextAnim = PLAYER_ANIM_IDLE_3_2;
 					return;
 				}
 				break;
@@ -1194,26 +1186,26 @@ namespace Escape
 		{
 			switch (this.GetState())
 			{
-			case 2:
+			case PLAYER_STATE_DEAD_LOSS:
 				switch (this.m_iAnimDeadState)
 				{
-				case 0:
+				case PLAYER_ANIM_DEAD_1:
 					if (!this.m_pFailAnimControllerData.DoneAnimation())
 					{
 						break;
 					}
-					this.m_iAnimDeadState = 1;
+					this.m_iAnimDeadState = PLAYER_ANIM_DEAD_2;
 					this.m_pFailAnimControllerData.SetActiveAnimation(AnimationConstants.ANI_ANIMID(769));
 					// The timer restarts so the 2000 ms hold counts from the end of the first
 					// defeat animation.
 					this.m_iAnimTime = 0;
 					break;
-				case 1:
-					if (2000 >= this.m_iAnimTime)
+				case PLAYER_ANIM_DEAD_2:
+					if (PLAYER_DEAD_SHADOW_TIME >= this.m_iAnimTime)
 					{
 						break;
 					}
-					this.m_iAnimDeadState = 2;
+					this.m_iAnimDeadState = PLAYER_ANIM_DEAD_3;
 					this.m_pFailAnimControllerData.SetActiveAnimation(AnimationConstants.ANI_ANIMID(770));
 					break;
 				}
@@ -1230,14 +1222,13 @@ namespace Escape
 			// m_vPos holds the landing tile already (SetMoveDistance snaps it), so the screen
 			// position is rebuilt backwards from there by the distance still to go.
 			Vector2 vPos = this.m_vPos;
-			byte b = this.m_eControlState;
-			if (b != 0)
+			if (this.m_eControlState != PLAYER_CTRL_STATE_MOVE_LEFT)
 			{
-				if (b != 1)
+				if (this.m_eControlState != PLAYER_CTRL_STATE_MOVE_RIGHT)
 				{
-					if (b != 2)
+					if (this.m_eControlState != PLAYER_CTRL_STATE_MOVE_UP)
 					{
-						if (b == 3)
+						if (this.m_eControlState == PLAYER_CTRL_STATE_MOVE_DOWN)
 						{
 							vPos.Y = vPos.Y - this.m_fMoveDistance;
 						}
@@ -1269,32 +1260,31 @@ namespace Escape
 			this.m_vShadow.Y = vPos.Y;
 			// Offset from the midpoint of the hop; negative in the first half, positive in the
 			// second.
-			float num = this.m_fMoveTotalHalf - this.m_fMoveDistance;
-			float num2 = 1f;
-			EscapeGameManager.eGameMode gameMode = EscapeGameManager.getInstance().getGameMode();
-			switch (gameMode)
+			float fHopOffset = this.m_fMoveTotalHalf - this.m_fMoveDistance;
+			float fHeightFactor = 1f;
+			switch (EscapeGameManager.getInstance().getGameMode())
 			{
 			case EscapeGameManager.eGameMode.GAME_MODE_INTRO:
 			case EscapeGameManager.eGameMode.GAME_MODE_EASY:
 				// Dividing by m_fMoveTotalHalf keeps the peak height roughly proportional to the
 				// hop length instead of its square; a zero-length move reaches here only while
 				// m_eControlState is 0..3, which needs a nonzero distance.
-				num2 = this.m_vGridHalfSize.X / this.m_fMoveTotalHalf * 0.014285714f;
+				fHeightFactor = this.m_vGridHalfSize.X / this.m_fMoveTotalHalf * PLAYER_EASY_HEIGHT_FACTOR;
 				break;
 			case EscapeGameManager.eGameMode.GAME_MODE_INTRO_2:
 			case EscapeGameManager.eGameMode.GAME_MODE_MEDIUM:
-				num2 = this.m_vGridHalfSize.X / this.m_fMoveTotalHalf * 0.02f;
+				fHeightFactor = this.m_vGridHalfSize.X / this.m_fMoveTotalHalf * PLAYER_MEDIUM_HEIGHT_FACTOR;
 				break;
 			case EscapeGameManager.eGameMode.GAME_MODE_HARD:
 			default:
-				num2 = this.m_vGridHalfSize.X / this.m_fMoveTotalHalf * 0.025f;
+				fHeightFactor = this.m_vGridHalfSize.X / this.m_fMoveTotalHalf * PLAYER_HARD_HEIGHT_FACTOR;
 				break;
 			}
 			// Parabolic arc: with d = m_fMoveDistance counting down from 2h to 0 (h =
 			// m_fMoveTotalHalf), the offset (h-d)^2 - h^2 is 0 at both ends and -h^2 at mid-hop,
 			// so the piece rises and lands back on the tile row. Example: h = 60, d = 60 gives
 			// -3600 times the height factor.
-			vPos.Y = vPos.Y + (num * num - this.m_fMoveTotalHalf * this.m_fMoveTotalHalf) * num2;
+			vPos.Y = vPos.Y + (fHopOffset * fHopOffset - this.m_fMoveTotalHalf * this.m_fMoveTotalHalf) * fHeightFactor;
 			this.m_vPos = vPos;
 		}
 	}
