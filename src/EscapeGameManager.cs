@@ -184,7 +184,7 @@ namespace Escape
         /// </summary>
         private byte[] m_eDistance = new byte[12];
 
-        private static float iUpdate;
+        private static float g_fUpdateTime;
 
         private itrHudView[] m_pEscapeView = new itrHudView[(int)eView.VIEW_COUNT];
 
@@ -337,31 +337,31 @@ namespace Escape
 
             m_pEscapeView[(int)eView.VIEW_GAME] = EscapeGameView.createInstance(m_pEscObj);
             LoadHudView(m_pEscapeView[(int)eView.VIEW_GAME],
-                EngineManager.Instance.getUiConfigFilename(4));
+                EngineManager.Instance.getUiConfigFilename(UIConstants.UICONFIG_INGAMEHUD));
 
             m_pEscapeView[(int)eView.VIEW_MAIN_MENU] = EscapeMainMenuView.createInstance();
             LoadHudView(m_pEscapeView[(int)eView.VIEW_MAIN_MENU],
-                EngineManager.Instance.getUiConfigFilename(0));
+                EngineManager.Instance.getUiConfigFilename(UIConstants.UICONFIG_MAINMENU));
 
             m_pEscapeView[(int)eView.VIEW_HOWTO] = EscapeHowToView.createInstance();
             LoadHudView(m_pEscapeView[(int)eView.VIEW_HOWTO],
-                EngineManager.Instance.getUiConfigFilename(1));
+                EngineManager.Instance.getUiConfigFilename(UIConstants.UICONFIG_HOWTO));
 
             m_pEscapeView[(int)eView.VIEW_SELECT_MODE] = EscapeSelectModeView.createInstance();
             LoadHudView(m_pEscapeView[(int)eView.VIEW_SELECT_MODE],
-                EngineManager.Instance.getUiConfigFilename(2));
+                EngineManager.Instance.getUiConfigFilename(UIConstants.UICONFIG_MODESELECT));
 
             m_pEscapeView[(int)eView.VIEW_OPTIONS] = OptionsView.createInstance();
             LoadHudView(m_pEscapeView[(int)eView.VIEW_OPTIONS],
-                EngineManager.Instance.getUiConfigFilename(5));
+                EngineManager.Instance.getUiConfigFilename(UIConstants.UICONFIG_OPTIONSMENU));
 
             m_pEscapeView[(int)eView.VIEW_PAUSE] = PauseView.createInstance();
             LoadHudView(m_pEscapeView[(int)eView.VIEW_PAUSE],
-                EngineManager.Instance.getUiConfigFilename(3));
+                EngineManager.Instance.getUiConfigFilename(UIConstants.UICONFIG_PAUSEMENU));
 
             m_pEscapeView[(int)eView.VIEW_PREV_DATA] = EscapePrevDataView.createInstance();
             LoadHudView(m_pEscapeView[(int)eView.VIEW_PREV_DATA],
-                EngineManager.Instance.getUiConfigFilename(6));
+                EngineManager.Instance.getUiConfigFilename(UIConstants.UICONFIG_RESUMESCREEN));
 
             m_pEscapeView[(int)eView.VIEW_ACHIEVEMENTS] = EscapeAchievementsView.createInstance();
 
@@ -369,7 +369,7 @@ namespace Escape
 
             m_pEscapeView[(int)eView.VIEW_UPSELL] = EscapeUpsellPopup.createInstance();
             LoadHudView(m_pEscapeView[(int)eView.VIEW_UPSELL],
-               EngineManager.Instance.getUiConfigFilename(8));
+               EngineManager.Instance.getUiConfigFilename(UIConstants.UICONFIG_UPSELLPOPUP));
 
             m_pAchievementManager = AchievementManager.createInstance();
             loadGameOptions();
@@ -459,20 +459,20 @@ namespace Escape
 
             if (!m_bPaused)
             {
-                iUpdate += fElapsedTime;
+                g_fUpdateTime += fElapsedTime;
                 int count = 0;
-                // Fixed 30-unit steps. At most three steps run per frame, and any leftover backlog
+                // Fixed 30 ms steps. At most three steps run per frame, and any leftover backlog
                 // is dropped so that a long stall does not trigger a burst of catch-up updates.
                 // For example, with 100 units pending, three steps run and the remaining 10 are
                 // discarded.
-                while (iUpdate >= 30.0f)
+                while (g_fUpdateTime >= itlConstants.GAME_ELAPSED_TIME)
                 {
-                    updateGame(30.0f);
-                    iUpdate -= 30.0f;
+                    updateGame(itlConstants.GAME_ELAPSED_TIME);
+                    g_fUpdateTime -= itlConstants.GAME_ELAPSED_TIME;
                     ++count;
                     if (count > 2)
                     {
-                        iUpdate = 0;
+                        g_fUpdateTime = 0;
                         break;
                     }
                 }
@@ -628,16 +628,16 @@ namespace Escape
             // read is the entry at m_iTotalTiles - 2.
             switch (pList[--m_iMovesIndex])
             {
-                case 0:
+                case (byte)escPlayer.eDirection.DIRECTION_RIGHT:
                     m_pPlayer.GoRight();
                     break;
-                case 1:
+                case (byte)escPlayer.eDirection.DIRECTION_LEFT:
                     m_pPlayer.GoLeft();
                     break;
-                case 2:
+                case (byte)escPlayer.eDirection.DIRECTION_DOWN:
                     m_pPlayer.GoDown();
                     break;
-                case 3:
+                case (byte)escPlayer.eDirection.DIRECTION_UP:
                     m_pPlayer.GoUp();
                     break;
                 default:
@@ -657,16 +657,16 @@ namespace Escape
             }
             switch (pList[m_iMovesIndex++])
             {
-                case 0:
+                case escPlayer.PLAYER_CTRL_STATE_MOVE_LEFT:
                     m_pPlayer.GoLeft();
                     break;
-                case 1:
+                case escPlayer.PLAYER_CTRL_STATE_MOVE_RIGHT:
                     m_pPlayer.GoRight();
                     break;
-                case 2:
+                case escPlayer.PLAYER_CTRL_STATE_MOVE_UP:
                     m_pPlayer.GoUp();
                     break;
-                case 3:
+                case escPlayer.PLAYER_CTRL_STATE_MOVE_DOWN:
                     m_pPlayer.GoDown();
                     break;
                 default:
@@ -843,7 +843,7 @@ namespace Escape
                     {
                         // Save that we are done playing at the game menu
                         saveGame();
-                        EngineManager.Instance.GetAudioManager().PlaySound(1);
+                        EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_JUMP);
 
                         if (ViewManager.getInstance().isCurrentView(this.m_pEscapeView[(int)eView.VIEW_GAME]))
                         {
@@ -1206,7 +1206,7 @@ namespace Escape
         void saveIntro()
         {
             uint iSize = 2;
-            iSize += 4 + (uint)((int)eGridParams.PARAM_INTRO_LEVELS_COUNT);
+            iSize += 4 + (uint)eGridParams.PARAM_INTRO_LEVELS_COUNT;
 
             FileIO pFile = FileIO.createInstance(iSize, "escape_intro_game.dat");
 
@@ -1287,12 +1287,12 @@ namespace Escape
 
         public override void soundMenuBack()
         {
-            EngineManager.Instance.GetAudioManager().PlaySound((int)AudioConstants.AUDIO_EFFECTS_CLICK);
+            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_CLICK);
         }
 
         public override void soundMenuForward()
         {
-            EngineManager.Instance.GetAudioManager().PlaySound((int)AudioConstants.AUDIO_EFFECTS_CLICK);
+            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_CLICK);
         }
 
         public void initGameAssets()
@@ -1462,19 +1462,19 @@ namespace Escape
                     // the random generator writes for updateAutoMoveBackward.
                     if (iPlayerX - iPrevPlayerX < 0)
                     {
-                        m_iMoveSolutionList[iJump - 1] = 1;
+                        m_iMoveSolutionList[iJump - 1] = (byte)escPlayer.eDirection.DIRECTION_LEFT;
                     }
                     else if (iPlayerX - iPrevPlayerX > 0)
                     {
-                        m_iMoveSolutionList[iJump - 1] = 0;
+                        m_iMoveSolutionList[iJump - 1] = (byte)escPlayer.eDirection.DIRECTION_RIGHT;
                     }
                     else if (iPlayerY - iPrevPlayerY < 0)
                     {
-                        m_iMoveSolutionList[iJump - 1] = 3;
+                        m_iMoveSolutionList[iJump - 1] = (byte)escPlayer.eDirection.DIRECTION_UP;
                     }
                     else if (iPlayerY - iPrevPlayerY > 0)
                     {
-                        m_iMoveSolutionList[iJump - 1] = 2;
+                        m_iMoveSolutionList[iJump - 1] = (byte)escPlayer.eDirection.DIRECTION_DOWN;
                     }
 
                     iPrevPlayerX = iPlayerX;
@@ -1505,7 +1505,7 @@ namespace Escape
 
                 byte t = m_eDirection[i];
                 m_eDirection[i] = m_eDirection[x];
-                m_eDirection[x] = (byte)t;
+                m_eDirection[x] = t;
             }
             return m_eDirection;
         }
@@ -1527,7 +1527,7 @@ namespace Escape
 
                 byte t = m_eDistance[i];
                 m_eDistance[i] = m_eDistance[x];
-                m_eDistance[x] = (byte)t;
+                m_eDistance[x] = t;
             }
 
             return m_eDistance;
@@ -2028,9 +2028,9 @@ namespace Escape
             return m_iLevelSeed;
         }
 
-        public void setLevelNum(int a)
+        public void setLevelNum(int iLevelNum)
         {
-            m_iLevelIntroNum = a;
+            m_iLevelIntroNum = iLevelNum;
         }
 
         public int getLevelNum()

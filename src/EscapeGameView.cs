@@ -304,14 +304,14 @@ namespace Escape
 			This.m_pGameRenderObjects = new List<itrBaseUIObject>();
 			// The first 145 game objects are taken from pEscObj, so the array must hold at least
 			// 145 entries or this throws.
-			for (i = 0; i < 145; ++i)
+			for (i = 0; i < (int)EscapeGameManager.eObjParams.ESCAPE_OBJ_COUNT; ++i)
 			{
-				This.m_pGameRenderObjects.Add((itrBaseUIObject)pEscObj[i]);
+				This.m_pGameRenderObjects.Add(pEscObj[i]);
 			}
 
 			// add text for debugging
-			This.m_pTxt[(int)eText.TXT_DEBUG] = itrUIObjectText.createInstance(64, (itrHudView)This);
-			This.m_pTxt[(int)eText.TXT_DEBUG].setFont(1);
+			This.m_pTxt[(int)eText.TXT_DEBUG] = itrUIObjectText.createInstance(64, This);
+			This.m_pTxt[(int)eText.TXT_DEBUG].setFont(FontConstants.FONT_VERDANA20STROKED);
 			This.m_pTxt[(int)eText.TXT_DEBUG].setAlignment(Font.Alignment.ALIGN_CENTER);
 			This.m_pTxt[(int)eText.TXT_DEBUG].setCenter(240, 10);
 			This.PushViewRender(This.m_pTxt[(int)eText.TXT_DEBUG]);
@@ -338,7 +338,7 @@ namespace Escape
 		~EscapeGameView()
 		{
 			ClearObjects();
-			Escape.FileIO.close(m_pMemoryStream);
+			FileIO.close(m_pMemoryStream);
 		}
 
 		public void Pause()
@@ -437,9 +437,9 @@ namespace Escape
 			byte iStateUpdated = EscapeGameManager.getInstance().getPlayer().GetState();
 			if (iStateUpdated != iState)
 			{
-				// State 2 is treated as the finishing state. It shows the buttons and counts as a
-				// win only when the manager reports a valid score.
-				if (iStateUpdated == 2)
+				// A loss shows the buttons, and goes on as a win when the manager reports a valid
+				// score.
+				if (iStateUpdated == escPlayer.PLAYER_STATE_DEAD_LOSS)
 				{
 					m_bShowButtons = true;
 					if (EscapeGameManager.getInstance().getScoreValid())
@@ -486,9 +486,9 @@ namespace Escape
 					m_pTxt[(int)eText.TXT_STAGE].setText("Puzzles completed: " + EscapeGameManager.getInstance().getHardScore());
 					break;
 				default:
-					// Modes without their own branch show the intro score over NUM_RIPPLES (20),
-					// for example "Puzzles completed: 3/20".
-					m_pTxt[(int)eText.TXT_STAGE].setText("Puzzles completed: " + EscapeGameManager.getInstance().getIntroScore() + "/" + NUM_RIPPLES);
+					// Modes without their own branch show the intro score over the intro level
+					// count, for example "Puzzles completed: 3/20".
+					m_pTxt[(int)eText.TXT_STAGE].setText("Puzzles completed: " + EscapeGameManager.getInstance().getIntroScore() + "/" + (int)EscapeGameManager.eGridParams.PARAM_INTRO_LEVELS_COUNT);
 					break;		
 				}
 

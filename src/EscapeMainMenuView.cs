@@ -128,17 +128,17 @@ namespace Escape
             menu.m_vecRipple[3] = new Vector2(-50.0f, 595.0f);
             menu.m_vNorm = new Vector2(-50.0f, 390.0f);
 
-            menu.m_pAnimController[(int)eAnim.ANIM_NORM] = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[0];
+            menu.m_pAnimController[(int)eAnim.ANIM_NORM] = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_CHARACTER_NORM];
             menu.m_pAnimControllerData[(int)eAnim.ANIM_NORM] = menu.m_pAnimController[(int)eAnim.ANIM_NORM].ControllerData(0.0f);
             menu.m_pAnimController[(int)eAnim.ANIM_NORM].setScale(15.0f);
 
-            menu.m_pAnimController[(int)eAnim.ANIM_RIPPLE] = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[3];
+            menu.m_pAnimController[(int)eAnim.ANIM_RIPPLE] = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_TILE_AND_RIPPLES];
             menu.m_pAnimControllerData[(int)eAnim.ANIM_RIPPLE] = menu.m_pAnimController[(int)eAnim.ANIM_RIPPLE].ControllerData(0.0f);
             menu.m_pAnimController[(int)eAnim.ANIM_RIPPLE].setScale(15.0f);
 
             // Uses the same controller as ANIM_RIPPLE but its own data, so the Play ripple can
             // play a separate animation and frame.
-            menu.m_pAnimController[(int)eAnim.ANIM_RIPPLE_PLAY] = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[3];
+            menu.m_pAnimController[(int)eAnim.ANIM_RIPPLE_PLAY] = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_TILE_AND_RIPPLES];
             menu.m_pAnimControllerData[(int)eAnim.ANIM_RIPPLE_PLAY] = menu.m_pAnimController[(int)eAnim.ANIM_RIPPLE_PLAY].ControllerData(0.0f);
             menu.m_pAnimController[(int)eAnim.ANIM_RIPPLE_PLAY].setScale(15.0f);
 

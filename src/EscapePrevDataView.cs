@@ -52,7 +52,7 @@ namespace Escape
         {
             ((itrBaseView)((itrUIObjectButton)sender).getParent()).close();
 
-            EngineManager.Instance.GetAudioManager().PlaySound(1);
+            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_JUMP);
 
             ViewManager.getInstance().pushView(EscapeGameManager.getInstance().GetHudView(EscapeGameManager.eView.VIEW_GAME), false);
 
@@ -63,7 +63,7 @@ namespace Escape
         {
             ((itrBaseView)((itrUIObjectButton)sender).getParent()).close();
 
-            EngineManager.Instance.GetAudioManager().PlaySound(1);
+            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_JUMP);
 
             ViewManager.getInstance().pushView(EscapeGameManager.getInstance().GetHudView(EscapeGameManager.eView.VIEW_SELECT_MODE), false);
 

@@ -90,7 +90,7 @@ namespace Escape
                 AddSubview(m_pImage, true, false);
 
                 m_pText = itrUIObjectText.createInstance(64, this);
-                m_pText.setFont(1);
+                m_pText.setFont(FontConstants.FONT_VERDANA20STROKED);
                 m_pText.setCenter(ROW_HEIGHT / 2.0f, ROW_HEIGHT + 10.0f);
                 AddSubview(m_pText, true, false);
             }

@@ -80,7 +80,7 @@ namespace Escape
             float fAngle = 0.0f;
             // With 64 points each step is 2*PI/63, about 0.0997 rad, so points 0..62 stop one
             // step short of a full turn.
-            float fSegment = (float)((2.0 * System.Math.PI) / (float)(SEGMENTS_RIPPLE - 1));
+            float fSegment = (float)((2.0 * System.Math.PI) / (SEGMENTS_RIPPLE - 1));
 
             for (int i = 0; i < SEGMENTS_RIPPLE - 1; ++i)
             {

@@ -95,17 +95,17 @@ namespace Escape
                     // The animation set follows the game mode: intro and easy use controller 5,
                     // intro 2 and medium use 4, and hard or any unlisted mode uses 3. The index
                     // must exist in the physics library's list, or this throws.
-                    m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[5];
+                    m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_TILE_AND_RIPPLES2];
                     break;
 
                 case EscapeGameManager.eGameMode.GAME_MODE_INTRO_2:
                 case EscapeGameManager.eGameMode.GAME_MODE_MEDIUM:
-                    m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[4];
+                    m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_TILE_AND_RIPPLES1];
                     break;
 
                 case EscapeGameManager.eGameMode.GAME_MODE_HARD:
                 default:
-                    m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[3];
+                    m_pMainAnimController = EngineManager.Instance.GetPhysicsLibrary().ListOfAnimationControllers[AnimControllerConstants.ANIMCONTROLLER_TILE_AND_RIPPLES];
                     break;
             }
 
@@ -178,7 +178,7 @@ namespace Escape
             {
                 // Skipped until InitAssets has built the controller data. Before that, a tile can
                 // be updated but not animated.
-                m_pMainAnimController.Update(ref m_pMainAnimControllerData, 30, false);
+                m_pMainAnimController.Update(ref m_pMainAnimControllerData, itlConstants.GAME_ELAPSED_TIME, false);
             }
         }
 
@@ -225,12 +225,12 @@ namespace Escape
 
                     // Create ripple on tile position
                     ((EscapeGameView)EscapeGameManager.getInstance().GetHudView(EscapeGameManager.eView.VIEW_GAME)).
-                        startRipple(m_vGridScreenPos, 2);
+                        startRipple(m_vGridScreenPos, escRipple.RIPPLE_LAND);
                     break;
                 case TILE_ANIM_JUMP_OFF:
                     iAnim = 1025;
                     ((EscapeGameView)EscapeGameManager.getInstance().GetHudView(EscapeGameManager.eView.VIEW_GAME)).
-                        startRipple(m_vGridScreenPos, 1);
+                        startRipple(m_vGridScreenPos, escRipple.RIPPLE_JUMP);
                     break;
                 default:
                     // Unknown states, including NONE, return false without touching the controller
