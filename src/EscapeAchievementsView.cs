@@ -146,10 +146,10 @@ namespace Escape
             base.LoadData(pFile);
 
             itrUIObjectButton button = getButtonByName(elvevioHash.hashValue("m_btBack"));
-            button.setTitle(EngineManager.Instance.GetString(6));
+            button.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_BACK));
 
             itrUIObjectText text = getTextByName(elvevioHash.hashValue("m_txtTitle"));
-            text.setText(EngineManager.Instance.GetString(9).ToUpper());
+            text.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_ACHIEVEMENTS).ToUpper());
 
             itrUIObjectImage imageBorder = getImageByName(elvevioHash.hashValue("m_imgBorder"));
             // The table sits inside the border image, 20 units smaller in each dimension; a 400 by

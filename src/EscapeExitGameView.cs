@@ -95,7 +95,7 @@ namespace Escape
             le = this.getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtTitle"));
 
             be = this.getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btResume"));
-            be.setTitle(EngineManager.Instance.GetString(11));
+            be.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_RESUME));
 
             // In the full version the resume button moves left 15 here and 25 more below, 40 in
             // total.
@@ -106,13 +106,13 @@ namespace Escape
                 be.setPosition(new Vector2(be.getPosition().X - 25.0f, be.getPosition().Y));
 
             be = this.getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btAchievements"));
-            be.setTitle(EngineManager.Instance.GetString(9));
+            be.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_ACHIEVEMENTS));
 
             if (!bIsTrial)
                 be.setPosition(new Vector2(be.getPosition().X - 45.0f, be.getPosition().Y));
 
             be = this.getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btOptions"));
-            be.setTitle(EngineManager.Instance.GetString(8));
+            be.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_HELP_OPTIONS));
 
             if (!bIsTrial)
                 be.setPosition(new Vector2(be.getPosition().X - 35.0f, be.getPosition().Y));

@@ -253,16 +253,16 @@ namespace Escape
             base.LoadData(pFile);
 
             m_pTxtPlay = getTextByName(elvevioHash.hashValue("m_txtPlay"));
-            m_pTxtPlay.setText(EngineManager.Instance.GetString(40));
+            m_pTxtPlay.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_PLAY));
 
             m_pTxtOptions = getTextByName(elvevioHash.hashValue("m_txtOptions"));
-            m_pTxtOptions.setText(EngineManager.Instance.GetString(8));
+            m_pTxtOptions.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_HELP_OPTIONS));
 
             m_pTxtHowTo = getTextByName(elvevioHash.hashValue("m_txtHowTo"));
-            m_pTxtHowTo.setText(EngineManager.Instance.GetString(41));
+            m_pTxtHowTo.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_HOWTO_PLAY));
 
             itrUIObjectText p = getTextByName(elvevioHash.hashValue("m_txtPurchase"));
-            p.setText(EngineManager.Instance.GetString(34));
+            p.setText(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_UNLOCK_FULL));
             itrUIObjectButton b = getButtonByName(elvevioHash.hashValue("m_btPurchase"));
 
             // The full version has no purchase button, so the other buttons, labels and ripples

@@ -145,20 +145,19 @@ namespace Escape
             itrUIObjectButton pButton;
 
             pButton = getButtonByName(elvevioHash.hashValue("m_btnIntro"));
-            // String table indices: 19-22 are the mode titles and 6 is the back label.
-            pButton.setTitle(EngineManager.Instance.GetString(19));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_INTRO));
             
             pButton = getButtonByName(elvevioHash.hashValue("m_btnEasy"));
-            pButton.setTitle(EngineManager.Instance.GetString(20));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_EASY));
             
             pButton = getButtonByName(elvevioHash.hashValue("m_btnMedium"));
-            pButton.setTitle(EngineManager.Instance.GetString(21));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_MEDIUM));
             
             pButton = getButtonByName(elvevioHash.hashValue("m_btnHard"));
-            pButton.setTitle(EngineManager.Instance.GetString(22));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_HARD));
 
             pButton = getButtonByName(elvevioHash.hashValue("backBtn"));
-            pButton.setTitle(EngineManager.Instance.GetString(6));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_BACK));
 
             m_pTxt[(int)eText.TXT_INTRO] = getTextByName(elvevioHash.hashValue("introText"));
             m_pTxt[(int)eText.TXT_EASY] = getTextByName(elvevioHash.hashValue("easyText"));
@@ -200,8 +199,8 @@ namespace Escape
         public override void initImages()
         {
             base.initImages();
-            // The intro score is shown out of 20.
-            m_pTxt[(int)eText.TXT_INTRO].setText(EscapeGameManager.getInstance().getIntroScore().ToString() + "/" + 20);
+            // The intro score is shown out of the intro level count.
+            m_pTxt[(int)eText.TXT_INTRO].setText(EscapeGameManager.getInstance().getIntroScore().ToString() + "/" + (int)EscapeGameManager.eGridParams.PARAM_INTRO_LEVELS_COUNT);
             m_pTxt[(int)eText.TXT_EASY].setText(EscapeGameManager.getInstance().getEasyScore().ToString());
             m_pTxt[(int)eText.TXT_MEDIUM].setText(EscapeGameManager.getInstance().getMediumScore().ToString());
             m_pTxt[(int)eText.TXT_HARD].setText(EscapeGameManager.getInstance().getHardScore().ToString());

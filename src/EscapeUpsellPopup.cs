@@ -111,16 +111,16 @@ namespace Escape
 			base.LoadData(pFile);
 
 			m_pTxtTitle = getTextByName(elvevioHash.hashValue("m_txtTitle"));
-			m_pTxtTitle.setText(EngineManager.Instance.GetString(26).ToUpper());
+			m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_UPSELL).ToUpper());
 
 			m_pTxtDescription = getTextByName(elvevioHash.hashValue("m_txtDescription"));
-			m_pTxtDescription.setText(EngineManager.Instance.GetString(33));
+			m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_UPSELL));
 
 			m_pBtnLater = getButtonByName(elvevioHash.hashValue("m_btLater"));
-			m_pBtnLater.setTitle(EngineManager.Instance.GetString(27));
+			m_pBtnLater.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_LATER));
 
 			m_pBtnPurchaseGame = getButtonByName(elvevioHash.hashValue("m_btPurchase"));
-			m_pBtnPurchaseGame.setTitle(EngineManager.Instance.GetString(34));
+			m_pBtnPurchaseGame.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_UNLOCK_FULL));
 
 			m_bLoaded = true;
 		}
@@ -165,38 +165,38 @@ namespace Escape
 			{
 				case eUpsellState.UPSELL_STATE_NORMAL:
 				{
-					m_pBtnLater.setTitle(EngineManager.Instance.GetString(27));
-					m_pTxtDescription.setText(EngineManager.Instance.GetString(33));
-					m_pTxtTitle.setText(EngineManager.Instance.GetString(26).ToUpper());
+					m_pBtnLater.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_LATER));
+					m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_UPSELL));
+					m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_UPSELL).ToUpper());
 					break;
 				}
 				case eUpsellState.UPSELL_STATE_EASY:
 				{
-					m_pBtnLater.setTitle(EngineManager.Instance.GetString(27));
-					m_pTxtDescription.setText(EngineManager.Instance.GetString(37));
-					m_pTxtTitle.setText(EngineManager.Instance.GetString(31).ToUpper());
+					m_pBtnLater.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_LATER));
+					m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_UPSELL_EASY));
+					m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_TRIAL_VERSION).ToUpper());
 					break;
 				}
 				case eUpsellState.UPSELL_STATE_MEDIUM:
 				{
-					m_pBtnLater.setTitle(EngineManager.Instance.GetString(27));
-					m_pTxtDescription.setText(EngineManager.Instance.GetString(38));
-					m_pTxtTitle.setText(EngineManager.Instance.GetString(31).ToUpper());
+					m_pBtnLater.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_LATER));
+					m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_UPSELL_MEDIUM));
+					m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_TRIAL_VERSION).ToUpper());
 					break;
 				}
 				case eUpsellState.UPSELL_STATE_HARD:
 				{
-					m_pBtnLater.setTitle(EngineManager.Instance.GetString(27));
-					m_pTxtDescription.setText(EngineManager.Instance.GetString(39));
-					m_pTxtTitle.setText(EngineManager.Instance.GetString(31).ToUpper());
+					m_pBtnLater.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_LATER));
+					m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_UPSELL_HARD));
+					m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_TRIAL_VERSION).ToUpper());
 					break;
 				}
 				case eUpsellState.UPSELL_STATE_EXITING:
 				{
 					// Only the exiting state changes the Later button's label.
-					m_pBtnLater.setTitle(EngineManager.Instance.GetString(17));
-					m_pTxtDescription.setText(EngineManager.Instance.GetString(33));
-					m_pTxtTitle.setText(EngineManager.Instance.GetString(26).ToUpper());
+					m_pBtnLater.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_QUIT));
+					m_pTxtDescription.setText(EngineManager.Instance.GetString(TextConstants.TEXT_POPUP_UPSELL));
+					m_pTxtTitle.setText(EngineManager.Instance.GetString(TextConstants.TEXT_HDR_UPSELL).ToUpper());
 					break;
 				}
 			}
