@@ -35,14 +35,14 @@ namespace Escape
         public static void optionsPressed(object sender)
         {
             // The sender must be a button whose parent is this view, or the cast throws.
-            itrUIObjectButton _btn = (itrUIObjectButton)sender;
-            EscapeExitGameView le = (EscapeExitGameView)_btn.getParent(); 
+            itrUIObjectButton pButton = (itrUIObjectButton)sender;
+            EscapeExitGameView pView = (EscapeExitGameView)pButton.getParent(); 
             
-            if (ViewManager.getInstance().getCurrentView() != le)
+            if (ViewManager.getInstance().getCurrentView() != pView)
                 return;
             // The next close() reads this flag and skips unpausing sounds and resetting input.
-            le.m_bOptionsVisited = true;
-            le.ResetInput();
+            pView.m_bOptionsVisited = true;
+            pView.ResetInput();
             EscapeGameManager.getInstance().soundMenuForward();
             ViewManager.getInstance().pushView(EscapeGameManager.getInstance().GetOptionsView(), true);
         }
@@ -57,17 +57,17 @@ namespace Escape
 
         public static EscapeExitGameView createInstance()
         {
-            EscapeExitGameView le = new EscapeExitGameView();
-            if (le == null)
+            EscapeExitGameView pView = new EscapeExitGameView();
+            if (pView == null)
                 return null;
             // Handlers are bound by hashed names, so these strings must match the button names in
             // the layout data.
-            le.setFunction(new FUNC_PTR(resumePressed), ELVEVIO.elvevioHash.hashValue("resumeGame"));
-            le.setFunction(new FUNC_PTR(achievementsPressed), ELVEVIO.elvevioHash.hashValue("achievements"));
-            le.setFunction(new FUNC_PTR(purchasePressed), ELVEVIO.elvevioHash.hashValue("purchaseGame"));
-            le.setFunction(new FUNC_PTR(optionsPressed), ELVEVIO.elvevioHash.hashValue("helpOptions"));
+            pView.setFunction(new FUNC_PTR(resumePressed), ELVEVIO.elvevioHash.hashValue("resumeGame"));
+            pView.setFunction(new FUNC_PTR(achievementsPressed), ELVEVIO.elvevioHash.hashValue("achievements"));
+            pView.setFunction(new FUNC_PTR(purchasePressed), ELVEVIO.elvevioHash.hashValue("purchaseGame"));
+            pView.setFunction(new FUNC_PTR(optionsPressed), ELVEVIO.elvevioHash.hashValue("helpOptions"));
             
-            return le;
+            return pView;
         }
 
         public override void Render()
@@ -90,32 +90,32 @@ namespace Escape
                 return;
             base.LoadData(pFile);
             bool bIsTrial = MainApp.getInstance.IsTrialMode(); 
-            itrUIObjectText le;
-            itrUIObjectButton be;
-            le = this.getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtTitle"));
+            itrUIObjectText pText;
+            itrUIObjectButton pButton;
+            pText = this.getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtTitle"));
 
-            be = this.getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btResume"));
-            be.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_RESUME));
+            pButton = this.getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btResume"));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_RESUME));
 
             // In the full version the resume button moves left 15 here and 25 more below, 40 in
             // total.
             if (!bIsTrial)
-                be.setPosition(new Vector2(be.getPosition().X - 15.0f, be.getPosition().Y));
+                pButton.setPosition(new Vector2(pButton.getPosition().X - 15.0f, pButton.getPosition().Y));
 
             if(!bIsTrial)
-                be.setPosition(new Vector2(be.getPosition().X - 25.0f, be.getPosition().Y));
+                pButton.setPosition(new Vector2(pButton.getPosition().X - 25.0f, pButton.getPosition().Y));
 
-            be = this.getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btAchievements"));
-            be.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_ACHIEVEMENTS));
-
-            if (!bIsTrial)
-                be.setPosition(new Vector2(be.getPosition().X - 45.0f, be.getPosition().Y));
-
-            be = this.getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btOptions"));
-            be.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_HELP_OPTIONS));
+            pButton = this.getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btAchievements"));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_ACHIEVEMENTS));
 
             if (!bIsTrial)
-                be.setPosition(new Vector2(be.getPosition().X - 35.0f, be.getPosition().Y));
+                pButton.setPosition(new Vector2(pButton.getPosition().X - 45.0f, pButton.getPosition().Y));
+
+            pButton = this.getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btOptions"));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_HELP_OPTIONS));
+
+            if (!bIsTrial)
+                pButton.setPosition(new Vector2(pButton.getPosition().X - 35.0f, pButton.getPosition().Y));
             
             // Trial mode keeps all buttons in place and shows the purchase button.
             m_pBtnPurchaseGame = this.getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btPurchase"));

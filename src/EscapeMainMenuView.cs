@@ -68,28 +68,28 @@ namespace Escape
         {
             EscapeGameManager.getInstance().soundMenuForward();
 
-            EscapeMainMenuView o = (EscapeMainMenuView)EscapeGameManager.getInstance().GetHudView(EscapeGameManager.eView.VIEW_MAIN_MENU);
+            EscapeMainMenuView pView = (EscapeMainMenuView)EscapeGameManager.getInstance().GetHudView(EscapeGameManager.eView.VIEW_MAIN_MENU);
             // The view is fetched from the game manager because this handler is static; Update
             // acts on STATE_PLAY from the next frame.
-            o.m_eState = eMenuState.STATE_PLAY;
+            pView.m_eState = eMenuState.STATE_PLAY;
 
-            o.m_pAnimControllerData[(int)eAnim.ANIM_NORM].SetActiveAnimation(AnimationConstants.ANI_ANIMID(22));
-            o.m_pAnimControllerData[(int)eAnim.ANIM_NORM].setFrame(0);
+            pView.m_pAnimControllerData[(int)eAnim.ANIM_NORM].SetActiveAnimation(AnimationConstants.ANI_ANIMID(22));
+            pView.m_pAnimControllerData[(int)eAnim.ANIM_NORM].setFrame(0);
 
-            o.m_pAnimControllerData[(int)eAnim.ANIM_RIPPLE_PLAY].SetActiveAnimation(AnimationConstants.ANI_ANIMID(1025));
-            o.m_pAnimControllerData[(int)eAnim.ANIM_RIPPLE_PLAY].setFrame(0);
+            pView.m_pAnimControllerData[(int)eAnim.ANIM_RIPPLE_PLAY].SetActiveAnimation(AnimationConstants.ANI_ANIMID(1025));
+            pView.m_pAnimControllerData[(int)eAnim.ANIM_RIPPLE_PLAY].setFrame(0);
         }
         public static void howToPressed(object sender)
         {
             EscapeGameManager.getInstance().soundMenuForward();
 
-            ViewManager.getInstance().pushView((itrBaseView)EscapeGameManager.getInstance().GetHudView(EscapeGameManager.eView.VIEW_HOWTO), true);
+            ViewManager.getInstance().pushView(EscapeGameManager.getInstance().GetHudView(EscapeGameManager.eView.VIEW_HOWTO), true);
         }
         public static void optionsPressed(object sender)
         {
             EscapeGameManager.getInstance().soundMenuForward();
 
-            ViewManager.getInstance().pushView((itrBaseView)EscapeGameManager.getInstance().GetHudView(EscapeGameManager.eView.VIEW_OPTIONS), true);
+            ViewManager.getInstance().pushView(EscapeGameManager.getInstance().GetHudView(EscapeGameManager.eView.VIEW_OPTIONS), true);
         }
         /// <summary>
         /// Not registered in createInstance, so no button reaches it.
@@ -206,7 +206,7 @@ namespace Escape
                     {
                         // no data file - push level select (first time view)
                         EscapeGameManager.getInstance().setGameMode(EscapeGameManager.eGameMode.GAME_MODE_FIRST_TIME);
-                        ViewManager.getInstance().pushView((itrBaseView)EscapeGameManager.getInstance().GetHudView(EscapeGameManager.eView.VIEW_HOWTO), false);
+                        ViewManager.getInstance().pushView(EscapeGameManager.getInstance().GetHudView(EscapeGameManager.eView.VIEW_HOWTO), false);
                     }
                     else
                     {
@@ -214,12 +214,12 @@ namespace Escape
                         if (EscapeGameManager.getInstance().loadGame() == false)
                         {
                             // A save file that fails to load sends the player to mode select.
-                            ViewManager.getInstance().pushView((itrBaseView)EscapeGameManager.getInstance().GetHudView(EscapeGameManager.eView.VIEW_SELECT_MODE), false);
+                            ViewManager.getInstance().pushView(EscapeGameManager.getInstance().GetHudView(EscapeGameManager.eView.VIEW_SELECT_MODE), false);
                         }
                         else
                         {
                             // valid game at game mode selection
-                            ViewManager.getInstance().pushView((itrBaseView)EscapeGameManager.getInstance().GetHudView(EscapeGameManager.eView.VIEW_PREV_DATA), false);
+                            ViewManager.getInstance().pushView(EscapeGameManager.getInstance().GetHudView(EscapeGameManager.eView.VIEW_PREV_DATA), false);
                         }
 
                         // Only closed on this branch since it is the only one with a file.

@@ -75,7 +75,7 @@ namespace Escape
             FileIO pFile = FileIO.createInstance((UInt32)FileIO.eFileLocation.FILE_LOCAL_SETTINGS, "escape_game.dat");
             if (pFile != null)
             {
-                pFile.writeByte((byte)0);
+                pFile.writeByte(0);
                 FileIO.close(pFile);
             }
         }
@@ -92,16 +92,16 @@ namespace Escape
 
             base.LoadData(pFile);
 
-            itrUIObjectButton pObj = (itrUIObjectButton)getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btResume"));
+            itrUIObjectButton pObj = getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btResume"));
             pObj.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_RESUME));
 
-            pObj = (itrUIObjectButton)getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btNewGame"));
+            pObj = getButtonByName(ELVEVIO.elvevioHash.hashValue("m_btNewGame"));
             pObj.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_NEW_GAME));
 
-            itrUIObjectText pObjText = (itrUIObjectText)getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtPrevLevel"));
+            itrUIObjectText pObjText = getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtPrevLevel"));
             pObjText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_PREV_SAVE_FOUND));
 
-            pObjText = (itrUIObjectText)getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtResume"));
+            pObjText = getTextByName(ELVEVIO.elvevioHash.hashValue("m_txtResume"));
             pObjText.setText(EngineManager.Instance.GetString(TextConstants.TEXT_PREV_WANT_TO_RESUME));
 
             m_bLoaded = true;

@@ -107,28 +107,28 @@ namespace Escape
 
         public static new EscapeSelectModeView createInstance()
         {
-            EscapeSelectModeView temp = new EscapeSelectModeView();
-            if (temp == null)
+            EscapeSelectModeView pView = new EscapeSelectModeView();
+            if (pView == null)
             {
                 return null;
             }
 
             // Handlers are bound to hashed names, so these strings must match the names used in
             // the view's layout data.
-            temp.setFunction(new FUNC_PTR(introPressed), elvevioHash.hashValue("intro"));
+            pView.setFunction(new FUNC_PTR(introPressed), elvevioHash.hashValue("intro"));
 
-            temp.setFunction(new FUNC_PTR(easyPressed), elvevioHash.hashValue("easy"));
-            temp.setFunction(new FUNC_PTR(mediumPressed), elvevioHash.hashValue("medium"));
-            temp.setFunction(new FUNC_PTR(hardPressed), elvevioHash.hashValue("hard"));
-            temp.setFunction(new FUNC_PTR(backPressed), elvevioHash.hashValue("modeBack"));
+            pView.setFunction(new FUNC_PTR(easyPressed), elvevioHash.hashValue("easy"));
+            pView.setFunction(new FUNC_PTR(mediumPressed), elvevioHash.hashValue("medium"));
+            pView.setFunction(new FUNC_PTR(hardPressed), elvevioHash.hashValue("hard"));
+            pView.setFunction(new FUNC_PTR(backPressed), elvevioHash.hashValue("modeBack"));
 
             for (int i = 0; i < (int)eText.TXT_COUNT; ++i)
             {
-                temp.m_pTxt[i] = null;
+                pView.m_pTxt[i] = null;
             }
 
-            temp.m_bOpaque = true;
-            return temp;
+            pView.m_bOpaque = true;
+            return pView;
         }
 
         /// <summary>

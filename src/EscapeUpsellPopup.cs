@@ -38,7 +38,7 @@ namespace Escape
 		/// </summary>
 		public static void laterPressed(Object sender) {
 			itrUIObjectButton btn = (itrUIObjectButton)sender;
-			EscapeUpsellPopup view = (EscapeUpsellPopup)(itrBaseView)btn.getParent();
+			EscapeUpsellPopup view = (EscapeUpsellPopup)btn.getParent();
 
 			// Ignores presses delivered after this popup stopped being the current view.
 			if(ViewManager.getInstance().getCurrentView() != view)
@@ -61,7 +61,7 @@ namespace Escape
 			EscapeGameManager.getInstance().soundMenuForward();
 
 			itrUIObjectButton btn = (itrUIObjectButton)sender;
-			EscapeUpsellPopup view = (EscapeUpsellPopup)(itrBaseView)btn.getParent();
+			EscapeUpsellPopup view = (EscapeUpsellPopup)btn.getParent();
 			// The popup closes before the marketplace is shown.
 			view.close();
 

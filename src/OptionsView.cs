@@ -66,7 +66,7 @@ namespace Escape {
             }
             // Layout loading happens here at creation, so LoadData has already run before the view
             // is first shown.
-            EscapeGameManager.getInstance().LoadHudView(pView, EngineManager.Instance.getUiConfigFilename((int)(UIConstants.UICONFIG_OPTIONSMENU)));
+            EscapeGameManager.getInstance().LoadHudView(pView, EngineManager.Instance.getUiConfigFilename(UIConstants.UICONFIG_OPTIONSMENU));
             return pView;
 
         }
@@ -93,8 +93,8 @@ namespace Escape {
 
         public override void ClearObjects() {
             base.ClearObjects();
-            m_pTxt[0] = null;
-            m_pTxt[1] = null;
+            m_pTxt[(int)eText.TXT_SOUND] = null;
+            m_pTxt[(int)eText.TXT_CREDITS] = null;
             m_bLoaded = false;
         }
 
@@ -107,7 +107,7 @@ namespace Escape {
             base.LoadData(pFile);
 
             itrUIObjectButton pButton = getButtonByName(elvevioHash.hashValue("m_btBack"));
-            pButton.setTitle(EngineManager.Instance.GetString((int)(TextConstants.TEXT_BUTTON_BACK)));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_BACK));
             m_pTxt[(int)eText.TXT_SOUND] = getTextByName(elvevioHash.hashValue("soundText"));
             m_pTxt[(int)eText.TXT_CREDITS] = getTextByName(elvevioHash.hashValue("aboutText"));
 
@@ -168,10 +168,10 @@ namespace Escape {
 
 
                     // The whole file is read into one buffer and decoded as UTF-8.
-                    byte[] dummy = new byte[pFile.size()];
-                    pFile.readBuffer(dummy, (uint)pFile.size());
+                    byte[] pBuffer = new byte[pFile.size()];
+                    pFile.readBuffer(pBuffer, (uint)pFile.size());
 
-                    aboutString = System.Text.Encoding.UTF8.GetString(dummy, 0, pFile.size());
+                    aboutString = System.Text.Encoding.UTF8.GetString(pBuffer, 0, pFile.size());
 
                     pFile.close();
                 }
@@ -185,10 +185,10 @@ namespace Escape {
                 {
 
 
-                    byte[] dummy = new byte[pFile.size()];
-                    pFile.readBuffer(dummy, (uint)pFile.size());
+                    byte[] pBuffer = new byte[pFile.size()];
+                    pFile.readBuffer(pBuffer, (uint)pFile.size());
 
-                    aboutString = System.Text.Encoding.UTF8.GetString(dummy, 0, pFile.size());
+                    aboutString = System.Text.Encoding.UTF8.GetString(pBuffer, 0, pFile.size());
 
                     pFile.close();
                 }
@@ -199,10 +199,10 @@ namespace Escape {
                     {
 
 
-                        byte[] dummy = new byte[pFile.size()];
-                        pFile.readBuffer(dummy, (uint)pFile.size());
+                        byte[] pBuffer = new byte[pFile.size()];
+                        pFile.readBuffer(pBuffer, (uint)pFile.size());
 
-                        aboutString = System.Text.Encoding.UTF8.GetString(dummy, 0, pFile.size());
+                        aboutString = System.Text.Encoding.UTF8.GetString(pBuffer, 0, pFile.size());
 
                         pFile.close();
                     }

@@ -16,7 +16,7 @@ namespace Escape {
     /// </summary>
     public class PauseView:itrBaseView {
         public static void resumePressed(Object sender) {
-            EngineManager.Instance.GetAudioManager().PlaySound((int)(AudioConstants.AUDIO_EFFECTS_CLICK));
+            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_CLICK);
 
             EscapeGameManager.getInstance().setPaused(false);
 
@@ -29,7 +29,7 @@ namespace Escape {
         /// </summary>
         public static void retryPressed(Object sender) {
             ((itrBaseView)((itrUIObjectButton)(sender)).getParent()).close();
-            EngineManager.Instance.GetAudioManager().PlaySound((int)(AudioConstants.AUDIO_EFFECTS_CLICK));
+            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_CLICK);
             EscapeGameManager.getInstance().setGameState(EscapeGameManager.eGameState.GAME_STATE_RESTART);
             EscapeGameManager.getInstance().setPaused(false);
         }
@@ -37,14 +37,14 @@ namespace Escape {
         public static void nextPressed(Object sender) {
             ((itrBaseView)((itrUIObjectButton)(sender)).getParent()).close();
             EscapeGameManager.getInstance().setGameState(EscapeGameManager.eGameState.GAME_STATE_NEW_GAME);
-            EngineManager.Instance.GetAudioManager().PlaySound((int)(AudioConstants.AUDIO_EFFECTS_CLICK));
+            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_CLICK);
             EscapeGameManager.getInstance().setPaused(false);
         }
 
         public static void optionsPressed(Object sender) {
-            EngineManager.Instance.GetAudioManager().PlaySound((int)(AudioConstants.AUDIO_EFFECTS_CLICK));
+            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_CLICK);
             ViewManager.getInstance().pushView(
-                (itrBaseView)EscapeGameManager.getInstance().GetHudView(EscapeGameManager.eView.VIEW_OPTIONS), false);
+                EscapeGameManager.getInstance().GetHudView(EscapeGameManager.eView.VIEW_OPTIONS), false);
         }
 
         /// <summary>
@@ -54,9 +54,9 @@ namespace Escape {
         public static void quitPressed(Object sender) 
         {
         	((itrBaseView)((itrUIObjectButton)(sender)).getParent()).close();
-            // Player state 1 in an intro mode counts as finishing that intro, so the level number
+            // A won level in an intro mode counts as finishing that intro, so the level number
             // advances before the attempt is stored.
-            if (1 ==
+            if (escPlayer.PLAYER_STATE_DEAD_WIN ==
                 EscapeGameManager.getInstance().getPlayer().GetState())
             {
                 if (EscapeGameManager.eGameMode.GAME_MODE_INTRO ==
@@ -72,7 +72,7 @@ namespace Escape {
             }
             // Saved after any intro advance above, so the stored game holds the new level number.
             EscapeGameManager.getInstance().saveGame();
-            EngineManager.Instance.GetAudioManager().PlaySound((int)(AudioConstants.AUDIO_EFFECTS_CLICK));
+            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_CLICK);
             // Unwinds every view above the main menu, then switches the game state to menu.
             ViewManager.getInstance().popTillView((itrBaseView)EscapeGameManager.getInstance().GetHudView(EscapeGameManager.eView.VIEW_MAIN_MENU));
             EscapeGameManager.getInstance().setGameState(EscapeGameManager.eGameState.GAME_STATE_MENU);
@@ -83,7 +83,7 @@ namespace Escape {
         public static void solutionPressed(Object sender) {
             ((itrBaseView)((itrUIObjectButton)(sender)).getParent()).close();
             EscapeGameManager.getInstance().setGameState(EscapeGameManager.eGameState.GAME_STATE_RESTART_AND_SHOW_ANSWER);
-            EngineManager.Instance.GetAudioManager().PlaySound((int)(AudioConstants.AUDIO_EFFECTS_CLICK));
+            EngineManager.Instance.GetAudioManager().PlaySound(AudioConstants.AUDIO_EFFECTS_CLICK);
             EscapeGameManager.getInstance().setPaused(false);
         }
 
@@ -139,22 +139,22 @@ namespace Escape {
             base.LoadData(pFile);
             itrUIObjectButton pButton;
             pButton = getButtonByName(elvevioHash.hashValue("resumeBtn"));
-            pButton.setTitle(EngineManager.Instance.GetString((int)(TextConstants.TEXT_BUTTON_RESUME)));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_RESUME));
 
             pButton = getButtonByName(elvevioHash.hashValue("m_btNext"));
-            pButton.setTitle(EngineManager.Instance.GetString((int)(TextConstants.TEXT_BUTTON_NEXT)));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_NEXT));
 
             pButton = getButtonByName(elvevioHash.hashValue("m_btOptions"));
-            pButton.setTitle(EngineManager.Instance.GetString((int)(TextConstants.TEXT_BUTTON_HELP_OPTIONS)));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_HELP_OPTIONS));
 
             pButton = getButtonByName(elvevioHash.hashValue("m_btRetry"));
-            pButton.setTitle(EngineManager.Instance.GetString((int)(TextConstants.TEXT_BUTTON_RETRY)));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_RETRY));
 
             pButton = getButtonByName(elvevioHash.hashValue("m_btSolution"));
-            pButton.setTitle(EngineManager.Instance.GetString((int)(TextConstants.TEXT_BUTTON_SOLUTION)));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_SOLUTION));
 
             pButton = getButtonByName(elvevioHash.hashValue("m_btQuitGame"));
-            pButton.setTitle(EngineManager.Instance.GetString((int)(TextConstants.TEXT_BUTTON_QUIT)));
+            pButton.setTitle(EngineManager.Instance.GetString(TextConstants.TEXT_BUTTON_QUIT));
 
             // The purchase button stays visible only in trial mode; in the full version it is
             // hidden and disabled.

@@ -164,15 +164,15 @@ namespace Escape
                 return;
             }
 
-            bool ValidA = false;
+            bool bPersistValid = false;
 
             // Cleared before the HUD runs, so bValid reports only what the HUD claimed. The
-            // persist result in ValidA is not passed back.
+            // persist result in bPersistValid is not passed back.
             bValid = false;
             if( m_bHudInput == true )
             {
 				EngineManager.Instance.GetHud().HandleInputBegan(touches, ref bValid);
-				EngineManager.Instance.GetHud().HandleInputPersist(touches, ref ValidA); 
+				EngineManager.Instance.GetHud().HandleInputPersist(touches, ref bPersistValid); 
                 return;
             }
 			// With HUD input off, the HUD is still reset so it holds no half-finished press.
@@ -234,8 +234,7 @@ namespace Escape
 			m_screenAABB.upperBound.Y = MainApp.getInstance.getScreenHeightHalf();
 
 			Matrix worldMat = Matrix.CreateTranslation(0, 0, 0);
-			Matrix temp = Matrix.Multiply(worldMat, m_rotMat);
-			MainApp.getInstance.getEffect.World = temp;
+			MainApp.getInstance.getEffect.World = Matrix.Multiply(worldMat, m_rotMat);
 		}
 
 		protected void UpdateView(int w, int h)
@@ -349,8 +348,7 @@ namespace Escape
 			m_screenAABB.upperBound.Y = MainApp.getInstance.getScreenHeightHalf();
 
 			Matrix worldMat = Matrix.CreateTranslation(0, 0, 0);
-			Matrix temp = Matrix.Multiply(worldMat, m_rotMat);
-			MainApp.getInstance.getEffect.World = temp;
+			MainApp.getInstance.getEffect.World = Matrix.Multiply(worldMat, m_rotMat);
 
 			EngineManager.Instance.GetGameManager().Render();
 		}
@@ -380,11 +378,9 @@ namespace Escape
 		private uint getCurrTimeMS()
 		{	
 			DateTime clock = DateTime.Now;
-			uint t = 0;        
 			// Counts only seconds and milliseconds, so the value runs 0..59999 and wraps back to 0
 			// every minute.
-			t = (uint)(clock.Second*1000 + clock.Millisecond);
-			return t;
+			return (uint)(clock.Second*1000 + clock.Millisecond);
 		}
 
 		public float getTimeStepMS()
