@@ -75,7 +75,7 @@ namespace Escape
 
             pNew.m_pText.setFrame(vDimensions.X, vDimensions.Y);
             pNew.m_pText.setCenter(vCenter.X, vCenter.Y);
-            pNew.m_pText.setFont(0);
+            pNew.m_pText.setFont(FontConstants.FONT_VERDANA20);
 
             pNew.m_pDefaultText = itrUIObjectText.createInstance(iMaxChars, pParent);
             
@@ -86,7 +86,7 @@ namespace Escape
             pNew.m_pDefaultText.setFrame(vDimensions.X, vDimensions.Y);
             pNew.m_pDefaultText.setCenter(vCenter.X, vCenter.Y);
             pNew.m_pDefaultText.setColor(.7f, .7f, .7f);
-            pNew.m_pDefaultText.setFont(0);
+            pNew.m_pDefaultText.setFont(FontConstants.FONT_VERDANA20);
 
 
             pNew.m_vDimensions = vDimensions;
